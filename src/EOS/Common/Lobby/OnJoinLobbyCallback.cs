@@ -1,0 +1,9 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Epic.OnlineServices.Lobby
+{
+	public delegate void OnJoinLobbyCallback(JoinLobbyCallbackInfo data);
+	[UnmanagedFunctionPointer(CallingConvention.StdCall)]
+	internal delegate void OnJoinLobbyCallbackInternal(IntPtr data);
+}

@@ -1,0 +1,9 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Epic.OnlineServices.TitleStorage
+{
+	public delegate void OnQueryFileListCompleteCallback(QueryFileListCallbackInfo data);
+	[UnmanagedFunctionPointer(CallingConvention.StdCall)]
+	internal delegate void OnQueryFileListCompleteCallbackInternal(IntPtr data);
+}

@@ -1,0 +1,8 @@
+namespace Ferr
+{
+    public enum DataStringType
+    {
+        Ordered,
+        Named,
+    }
+}

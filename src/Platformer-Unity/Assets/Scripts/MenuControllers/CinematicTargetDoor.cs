@@ -1,0 +1,10 @@
+using UnityEngine;
+using Com.LuisPedroFonseca.ProCamera2D;
+
+public class CinematicTargetDoor : CinematicTarget
+{
+    public void OpenDoor()
+    {
+        Debug.Log("Open Door");
+    }
+}

@@ -1,0 +1,103 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using FMODUnity;
+using Spine.Unity;
+
+public class JumpReset : MonoBehaviour, ICollectable
+{
+    [SerializeField]
+    private ParticleSystem collectParticles;
+    [SerializeField]
+    private ParticleSystem spawnParticles;
+
+    [SerializeField]
+    private AnimationReferenceAsset idleAnimation;
+    [SerializeField]
+    private AnimationReferenceAsset rebornAnimation;
+
+    [SerializeField]
+    private float respawnTime = 0.5f;
+
+    [EventRef]
+    [SerializeField]
+    private string collectSound = "";
+
+    private SkeletonAnimation skeletonAnimation;
+    private MeshRenderer meshRenderer;
+    private Collider2D collider2d;
+
+    private bool isActive = true;
+
+    private bool collected;
+
+    void Start()
+    {
+        collider2d = GetComponent<Collider2D>();
+        skeletonAnimation = GetComponentInChildren<SkeletonAnimation>();
+        meshRenderer = GetComponentInChildren<MeshRenderer>();
+    }
+
+
+    private void OnTriggerEnter2D(Collider2D collision)
+    {
+        if (collision.CompareTag("Player"))
+        {
+            Collect();
+        }
+    }
+
+    IEnumerator HideForSeconds (float seconds)
+    {
+        isActive = false;
+        meshRenderer.enabled = false;
+        yield return new WaitForSeconds(seconds);
+        collected = false;
+        collider2d.enabled = true;
+        isActive = true;
+        meshRenderer.enabled = true;
+
+        skeletonAnimation.AnimationState.SetAnimation(0, rebornAnimation, false);
+        skeletonAnimation.AnimationState.AddAnimation(0, idleAnimation, true, 0f);
+
+        if (spawnParticles)
+        {
+            spawnParticles.Play();
+        }
+    }
+
+    public void Collect()
+    {
+        if (isActive && !collected)
+        {
+            Player.Instance.SetDoubleJumpReady();
+            collected = true;
+            collider2d.enabled = false;
+            StartCoroutine(HideForSeconds(respawnTime));
+
+            if (collectParticles)
+            {
+                collectParticles.Play();
+            }
+
+            AudioUtils.Play(collectSound, transform.position);
+
+            Player.Instance.RumbleController(0, 0.4f, 0.1f);
+        }
+    }
+
+    public void Save()
+    {
+        //Jump resets dont save
+    }
+
+    public void Spawn()
+    {
+        StopAllCoroutines();
+        isActive = true;
+        collected = false;
+
+        
+        skeletonAnimation.AnimationState.SetAnimation(0, idleAnimation, true);
+    }
+}
