@@ -70,7 +70,7 @@ public class Handle : MonoBehaviour, IActiveObject {
                         }
                     } else {
                         if (elevatorMovement.CanGrab()) {
-                            Player.Instance.StartWallHandle(transform, wallDir);
+                            Player.Instance.StartWallHandle(transform, wallDir, onWall);
                             Player.Instance.RumbleController(0, 0.4f, 0.1f);
                             wallHandleActive = true;
                             PlayerOnTrigger.Invoke();

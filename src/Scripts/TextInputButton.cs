@@ -1,6 +1,7 @@
 using System.Collections;
 using TMPro;
 using UnityEngine;
+using Com.LuisPedroFonseca.ProCamera2D;
 using UnityEngine.EventSystems;
 
 [RequireComponent(typeof(TMP_InputField))]

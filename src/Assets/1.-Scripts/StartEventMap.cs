@@ -21,7 +21,7 @@ public class StartEventMap : MonoBehaviour
     {
         if(collision.CompareTag("Player"))
         {
-            if(GameManager.Instance.gameState == GameManager.GameState.GAMEPLAY || GameManager.Instance.gameState == GameManager.GameState.TRANSITION)
+            if(GameManager.Instance.gameState == GameManager.GameState.GAME || GameManager.Instance.gameState == GameManager.GameState.TRANSITION)
             {
                 if(!started)
                 {

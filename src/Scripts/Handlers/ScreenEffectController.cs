@@ -75,7 +75,7 @@ public class ScreenEffectController : MonoBehaviour {
 		ProCamera2DTransitionsFX.Instance.TransitionExit();
 	}
 
-	public void PlayShockwaves(Vector3 position, int index) {
+	public void PlayShockwaves(Vector3 position, int index = 0) {
 		if (GameOptions.Instance.GetShockwaveEffect()) {
 			for (int i = 0; i < shockWaves.Length; i++) {
 				shockWaves[i].Shock(position, index);

@@ -30,7 +30,7 @@ public class ControlButton : MonoBehaviour
     }
 
     [HideInInspector]
-    public Player playerInput;
+    public Rewired.Player playerInput;
     private ControlsSettings controlsSettings;
 
     private TextMeshProUGUI text;

@@ -61,7 +61,7 @@ public class PlayerStatsHandler : MonoBehaviour {
             LevelTimerText.text = FormatTimer(chapterTimer);
         }
 
-        if (GameManager.Instance.gameState == GameManager.States.INGAME) { //Tracking total played time
+        if (GameManager.Instance.gameState == GameManager.GameState.GAME) { //Tracking total played time
             playedTime += Time.unscaledDeltaTime;
 
             if (levelTimerOn) {

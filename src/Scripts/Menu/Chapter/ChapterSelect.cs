@@ -17,7 +17,7 @@ public class ChapterSelect : MonoBehaviour
     private ChapterSelect darkChapterSelect;
 
     [SerializeField]
-    private Menu.Menu menu;
+    private Menu menu;
 
     private DarkModeChaptersMenu darkModeButton;
 

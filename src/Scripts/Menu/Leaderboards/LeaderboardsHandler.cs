@@ -1,4 +1,3 @@
-using Menu;
 using Steamworks;
 using Steamworks.Data;
 using System.Collections.Generic;
@@ -21,11 +20,11 @@ public class LeaderboardsHandler : MonoBehaviour
     private int selectedType = 0; //0 = Global Leaderboards | 1 = Friends Leaderboards
     private int selectedMode = 0; //0 = Story Mode | 1= DarkWorld
 
-    private Menu.Menu menu;
+    private Menu menu;
 
     private void Start()
     {
-        menu = GetComponent<Menu.Menu>();
+        menu = GetComponent<Menu>();
     }
 
     private void Update()

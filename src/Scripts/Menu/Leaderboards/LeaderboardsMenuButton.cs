@@ -20,7 +20,7 @@ public class LeaderboardsMenuButton : MonoBehaviour
     private LeaderboardsHandler leaderboardsHandler;
 
     private Image image;
-    private Player playerInput;
+    private Rewired.Player playerInput;
     private Controller currentController;
     private Controller controller
     {

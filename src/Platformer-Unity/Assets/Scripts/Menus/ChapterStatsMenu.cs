@@ -99,7 +99,7 @@ public class ChapterStatsMenu : MonoBehaviour
         if (GameManager.Instance.IsGameMode(GameManager.GameMode.STORY))
         {
             darkWorldLogo.SetActive(false);
-            if (LocalizationManager.CurrentLanguageCode == "en-US")
+            if (I2.Loc.LocalizationManager.CurrentLanguageCode == "en-US")
             {
                 chapterCompletedSprite.SetActive(true);
                 chapterCompletedLoc.SetActive(false);
@@ -115,7 +115,7 @@ public class ChapterStatsMenu : MonoBehaviour
         else if (GameManager.Instance.IsGameMode(GameManager.GameMode.DARKWORLD))
         {
             chapterCompletedSprite.SetActive(false);
-            if (LocalizationManager.CurrentLanguageCode == "en-US")
+            if (I2.Loc.LocalizationManager.CurrentLanguageCode == "en-US")
             {
                 chapterCompletedLoc.SetActive(false);
                 darkWorldLogo.SetActive(true);

@@ -1,0 +1,4 @@
+public interface ITriggerObject
+{
+    void Trigger();
+}

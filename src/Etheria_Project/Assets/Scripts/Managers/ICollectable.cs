@@ -1,0 +1,6 @@
+public interface ICollectable
+{
+    void Collect();
+    void Save();
+    void Spawn();
+}

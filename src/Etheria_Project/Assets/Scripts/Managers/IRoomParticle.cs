@@ -1,0 +1,5 @@
+public interface IRoomParticle
+{
+    void Enable();
+    void Disable();
+}

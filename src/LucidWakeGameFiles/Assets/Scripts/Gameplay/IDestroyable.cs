@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IDestroyable
+{
+    void HitDestroyableObject(Vector3 hitPosition, float force);
+    bool CanBeDestroyedWithDash();
+}

@@ -1,0 +1,4 @@
+public enum DemoTutorials
+{
+    DEMO_EXTRA_SPAWN = 2
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IHittable
+{
+    void Hit(int damageTaken, Vector3 hitPosition, GameObject damager);
+}
