@@ -90,7 +90,7 @@ public class Controller2D : RaycastController {
                 moveAmount.x = (hit.distance - skinWidth) * directionX;
                 rayLength = hit.distance;
                 if (climbingSlope) {
-                    moveAmount.y = Tan(slopeAngle) * Mathf.Abs(moveAmount.x);
+                    moveAmount.y = Mathf.Tan(slopeAngle * Mathf.Deg2Rad) * Mathf.Abs(moveAmount.x);
                 }
                 collisions.left = directionX == -1;
                 collisions.right = directionX == 1;
@@ -115,7 +115,7 @@ public class Controller2D : RaycastController {
             moveAmount.y = (hit.distance - skinWidth) * directionY;
             rayLength = hit.distance;
             if (climbingSlope) {
-                moveAmount.x = moveAmount.y / Tan(slopeAngle) * Mathf.Sign(moveAmount.x);
+                moveAmount.x = moveAmount.y / Mathf.Tan(slopeAngle * Mathf.Deg2Rad) * Mathf.Sign(moveAmount.x);
             }
             collisions.below |= directionY == -1;
             collisions.above |= directionY == 1;
@@ -157,7 +157,7 @@ public class Controller2D : RaycastController {
         float angle = Vector2.Angle(hit.normal, Vector2.up);
         float distance = Mathf.Abs(moveAmount.x);
         if (angle == 0 || angle > maxSlopeAngle || Mathf.Sign(hit.normal.x) != directionX
-            || hit.distance - skinWidth > Tan(angle) * distance) {
+            || hit.distance - skinWidth > Mathf.Tan(angle * Mathf.Deg2Rad) * distance) {
             return;
         }
         moveAmount.x = Mathf.Cos(angle * Mathf.Deg2Rad) * distance * directionX;
@@ -173,7 +173,7 @@ public class Controller2D : RaycastController {
         if (hit.distance == 0 || angle <= maxSlopeAngle || angle >= 90) {
             return;
         }
-        moveAmount.x = Mathf.Sign(hit.normal.x) * (Mathf.Abs(moveAmount.y) - hit.distance) / Tan(angle);
+        moveAmount.x = Mathf.Sign(hit.normal.x) * (Mathf.Abs(moveAmount.y) - hit.distance) / Mathf.Tan(angle * Mathf.Deg2Rad);
         slopeAngle = angle;
         collisions.slidingDownMaxSlope = true;
         collisions.slopeNormal = hit.normal;
@@ -200,11 +200,6 @@ public class Controller2D : RaycastController {
             collisions.hitMovingPlatform |= headHit;
         }
         return true;
-    }
-
-    /* Tangent of an angle in degrees */
-    private static float Tan(float degrees) {
-        return Mathf.Sin(degrees * Mathf.Deg2Rad) / Mathf.Cos(degrees * Mathf.Deg2Rad);
     }
 
     public struct CollisionInfo {

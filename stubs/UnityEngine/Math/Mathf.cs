@@ -33,6 +33,7 @@ namespace UnityEngine
         public static float Pow(float f, float p) => MathF.Pow(f, p);
         public static float Sin(float f) => MathF.Sin(f);
         public static float Cos(float f) => MathF.Cos(f);
+        public static float Tan(float f) => MathF.Tan(f);
         public static float Atan2(float y, float x) => MathF.Atan2(y, x);
         public static float Repeat(float t, float len) => Clamp(t - MathF.Floor(t / len) * len, 0, len);
         public static float PingPong(float t, float len) { t = Repeat(t, len * 2); return len - Abs(t - len); }
