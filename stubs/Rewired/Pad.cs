@@ -36,7 +36,12 @@ namespace Host
             s.held = 0f;
         }
 
-        public static void Clear() => states.Clear();
+        // Releases every action and enables every map category again, as at the start of a run.
+        public static void Clear()
+        {
+            states.Clear();
+            foreach (var m in Rewired.ReInput.players.all.SelectMany(p => p.maps)) m.enabled = true;
+        }
 
         public static Rewired.Joystick ConnectJoystick(string name = "Gamepad", string hardwareTypeGuid = null) =>
             Rewired.ReInput.Connect(name, hardwareTypeGuid == null ? Guid.Empty : new Guid(hardwareTypeGuid));

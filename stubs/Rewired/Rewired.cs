@@ -56,7 +56,7 @@ namespace Rewired
     public static class ReInput
     {
         internal static readonly string[] Categories = { "Default", "UI" };
-        internal static readonly List<InputAction> Actions = "Move Horizontal*,Move Vertical*,Move Camera Horizontal*,Move Camera Vertical*,Jump,Dash,Run,Stomp,Glide,WallGrab,Interact,Suicide,Menu,Level Select,UIHorizontal*,UISubmit,UICancel,UIAction,UIAction2,UIMenu"
+        internal static readonly List<InputAction> Actions = "Move Horizontal*,Move Vertical*,Move Camera Horizontal*,Move Camera Vertical*,Jump,Dash,Run,Stomp,Glide,WallGrab,Interact,Suicide,Menu,Level Select,UIHorizontal*,UISubmit,UICancel,UIAction,UIAction2,UIMenu,UIVertical*"
             .Split(',').Select((a, i) => new InputAction(i, a.TrimEnd('*'), a.StartsWith("UI") ? 1 : 0, a.EndsWith("*"))).ToList();
         internal static readonly Keyboard keyboard = new Keyboard { id = 0, name = "Keyboard", type = ControllerType.Keyboard };
         internal static Joystick joystick;

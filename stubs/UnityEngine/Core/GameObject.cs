@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine: GameObject with its components, active state, tags and look-ups.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -57,12 +58,31 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
             components.Add(c);
+            Fill(c, 0);
             if (c is MonoBehaviour mb)
             {
                 MonoBehaviour.all.Add(mb);
                 if (activeInHierarchy) Host.Engine.Wake(mb);
             }
             return c;
+        }
+
+        // As Unity's serializer does: a null serialized UnityEvent, List, array, string or [Serializable] class field gets a new instance.
+        internal static void Fill(object o, int depth)
+        {
+            for (var t = o.GetType(); t != null; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    var ft = f.FieldType;
+                    if (f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(o) != null) continue;
+                    bool list = ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>);
+                    bool cls = ft.IsClass && !ft.IsAbstract && ft.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(ft)
+                        && !typeof(Delegate).IsAssignableFrom(ft) && !ft.FullName.StartsWith("System.") && ft.GetConstructor(Type.EmptyTypes) != null;
+                    object v = ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : list || cls ? Activator.CreateInstance(ft) : null;
+                    if (v == null) continue;
+                    f.SetValue(o, v);
+                    if (cls && depth < 9) Fill(v, depth + 1);
+                }
         }
 
         public T GetComponent<T>() { foreach (var c in components) if (c is T t) return t; return default; }

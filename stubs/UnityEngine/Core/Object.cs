@@ -167,6 +167,7 @@ namespace UnityEngine
         {
             var s = (ScriptableObject)Activator.CreateInstance(type, true);
             s._name = "";
+            GameObject.Fill(s, 0);
             Host.Messages.Call(s, "Awake");
             Host.Messages.Call(s, "OnEnable");
             return s;
