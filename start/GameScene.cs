@@ -241,6 +241,15 @@ public static partial class GameScene
         BuildPlayer(r);
 
         // Parts joined by the job issues
+        AddDialogs();
+        AddMovement();
+        AddLevelObjects1();
+        AddCollectables();
+        AddSavegame();
+        AddChapterend();
+        AddStory();
+        AddMenus();
+        AddSettings();
 
         Root.SetActive(true);
         if (PlayerDataHandler.Instance.saveSlots.Count == 0) PlayerDataHandler.Instance.saveSlots.AddRange(Many(3, i => new SaveData(i)));

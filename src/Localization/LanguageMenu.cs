@@ -29,7 +29,7 @@ public class LanguageMenu : MonoBehaviour
         }
         else if (languageIndex == Language.ESPANOL)
         {
-            I2.Loc.LocalizationManager.CurrentLanguageCode = "eu-ES";
+            I2.Loc.LocalizationManager.CurrentLanguageCode = "es-ES";
         }
         else if (languageIndex == Language.FINNISH)
         {

@@ -52,6 +52,7 @@ public class UIHandler : MonoBehaviour
         UICanvas = GetComponent<Canvas>();
         originalCoinScale = coinImage.transform.localScale;
         originalTimerScale = timerImage.transform.localScale;
+        timerUI.SetActive(GameOptions.Instance.GetShowTimer());
     }
 
     private void Update()

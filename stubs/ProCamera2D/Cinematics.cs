@@ -1,4 +1,4 @@
-// Stand-in for ProCamera2D: cinematics move the camera to each target in turn, for its ease-in plus hold duration, then finish.
+// Stand-in for ProCamera2D: cinematics move the camera to each target in turn (sending its message on arrival), for its ease-in plus hold duration, then finish.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -14,6 +14,7 @@ namespace Com.LuisPedroFonseca.ProCamera2D
         public float HoldDuration = 1f;
         public float Zoom = 1f;
         public EaseType EaseType = EaseType.EaseOut;
+        public string SendMessageName, SendMessageParam;
     }
 
     public class ProCamera2DCinematics : BasePC2D
@@ -26,7 +27,7 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 
         int index;
         float time;
-        bool skipHold;
+        bool skipHold, sent;
         Vector3 from;
 
         public bool IsPlaying { get; private set; }
@@ -57,7 +58,7 @@ namespace Com.LuisPedroFonseca.ProCamera2D
         {
             index = i;
             time = 0f;
-            skipHold = false;
+            skipHold = sent = false;
             if (Cam != null) from = Cam.transform.position;
         }
 
@@ -75,6 +76,8 @@ namespace Com.LuisPedroFonseca.ProCamera2D
             }
             float ease = t != null ? t.EaseInDuration : 0f;
             if (time < ease) return;
+            if (!sent && (sent = true) && t != null && t.TargetTransform != null && !string.IsNullOrEmpty(t.SendMessageName))
+                t.TargetTransform.SendMessage(t.SendMessageName, t.SendMessageParam);
             if (skipHold || (t != null && t.HoldDuration >= 0f && time >= ease + t.HoldDuration))
             {
                 if (index + 1 < CinematicTargets.Count) GoTo(index + 1);

@@ -52,7 +52,7 @@ namespace Com.LuisPedroFonseca.ProCamera2D
         void Update()
         {
             if (Cam == null) return;
-            Vector3 p = TargetPosition(Cam) - transform.position;
+            Vector3 p = TargetPosition(Cam); // world space: the rooms sit on the moving camera
             for (int i = 0; i < Rooms.Count; i++)
             {
                 Rect d = Rooms[i].Dimensions;

@@ -8,6 +8,8 @@ namespace Spine
         internal Animation(string name) { Name = name; }
         public string Name { get; }
         public float Duration { get; set; }
+        // The art's timeline events: name and time into the animation (none unless a level gives them).
+        public Dictionary<string, float> Events { get; } = new Dictionary<string, float>();
     }
 
     public class Skin
@@ -88,7 +90,7 @@ namespace Spine
         public delegate void TrackEntryDelegate(TrackEntry trackEntry);
         public delegate void TrackEntryEventDelegate(TrackEntry trackEntry, Event e);
         public event TrackEntryDelegate Start, End;
-        // Raised by timeline events of the art; there is none here.
+        // Raised when a track's time passes one of its animation's Events.
         public event TrackEntryEventDelegate Event;
         readonly List<TrackEntry> tracks = new List<TrackEntry>();
 
@@ -142,13 +144,16 @@ namespace Spine
             {
                 var e = tracks[i];
                 if (e == null) continue;
+                float from = e.TrackTime;
                 e.TrackTime += delta;
+                Fire(e, from);
                 while (e.next != null && e.TrackTime >= e.next.delay)
                 {
                     var n = e.next;
                     n.TrackTime = e.TrackTime - n.delay;
                     SetCurrent(i, n);
                     e = n;
+                    Fire(e, 0f);
                 }
             }
         }
@@ -157,6 +162,12 @@ namespace Spine
         {
             foreach (var e in tracks) if (e != null) return true;
             return false;
+        }
+
+        void Fire(TrackEntry e, float from)
+        {
+            foreach (var ev in e.Animation.Events)
+                if (ev.Value >= from && ev.Value < e.TrackTime) Event?.Invoke(e, new Event(ev.Value, new EventData(ev.Key)));
         }
 
         void SetCurrent(int trackIndex, TrackEntry e)

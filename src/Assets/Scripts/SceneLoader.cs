@@ -213,6 +213,7 @@ public class SceneLoader : MonoBehaviour
 
         MusicHandler.Instance.PlayIntroSong();
         GameManager.Instance.SetGameState(GameManager.GameState.INTRO);
+        Kid.Instance.SetInControl(true);
     }
 
     IEnumerator LoadScenesInOrder(SceneField sceneToLoad, Vector2 playerSpawnPos, bool isCheckpoint = false)

@@ -41,6 +41,8 @@ public class GameOptions : MonoBehaviour
 		return PlayerPrefs.GetFloat("RumblePercentage", 1f);
 	}
 
+	public void SetRumblePercentage(float value) { PlayerPrefs.SetFloat("RumblePercentage", value); PlayerPrefs.Save(); }
+
 	public int GetVSync()
 	{
 		return PlayerPrefs.GetInt("VSync", 1);
@@ -63,7 +65,7 @@ public class GameOptions : MonoBehaviour
 		return PlayerPrefs.GetInt(key, defaultValue ? 1 : 0) == 1;
 	}
 
-	private void SetOption(string key, bool value)
+	public void SetOption(string key, bool value)
 	{
 		PlayerPrefs.SetInt(key, value ? 1 : 0);
 		PlayerPrefs.Save();

@@ -33,6 +33,7 @@ public class SelectionButton : MenuButton
 
 	private void Update()
 	{
+		if (!isSelected) return;
 		animator.SetBool("selected", true);
 		// Button submit
 		if (playerInput.GetButtonDown("UISubmit"))

@@ -36,8 +36,9 @@ namespace UnityEngine.UI
         public virtual void OnSubmit(BaseEventData eventData) { if (isActiveAndEnabled && interactable) m_OnClick.Invoke(); }
     }
 
-    public class Toggle : Selectable
+    public class Toggle : Selectable, ISubmitHandler
     {
+        public virtual void OnSubmit(BaseEventData eventData) { if (isActiveAndEnabled && interactable) isOn = !isOn; }
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
         [SerializeField] bool m_IsOn;

@@ -9,6 +9,7 @@ public class FPSDisplay : MonoBehaviour
 
     private void Start()
     {
+        ShowFPS = GameOptions.Instance.GetShowFPS();
         if (Limit60FPS)
         {
             Application.targetFrameRate = 60;

@@ -39,12 +39,12 @@ public class SaveData
         {
             name = "Save Slot " + saveSlotIndex;
 
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < 8; i++)
             {
                 chapterDatas.Add(new ChapterData(i));
             }
 
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < 8; i++)
             {
                 darkChapterDatas.Add(new ChapterData(i));
             }

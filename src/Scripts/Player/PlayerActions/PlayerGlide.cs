@@ -66,7 +66,7 @@ public class PlayerGlide : PlayerAbility, IPlayerAction {
 
     private void SpeedRun() {
         if (player.controller.collisions.below) {
-            velocity.x *= 1.5f;
+            velocity.x = Mathf.Clamp(velocity.x * 1.5f, -1.5f * player.playerMovement.moveSpeed, 1.5f * player.playerMovement.moveSpeed);
             speedRunTimer += Time.deltaTime;
         }
     }

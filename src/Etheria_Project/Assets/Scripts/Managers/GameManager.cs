@@ -308,6 +308,7 @@ public class GameManager : MonoBehaviour
 		PlayerStatsHandler.Instance.ResetChapterStats();
 		Player.Instance.Reset();
 
+		SetCameraRooms();
 		SceneLoader.Instance.LoadEventScene(currentChapterIndex, darkPlayerSpawnPositions[currentChapterIndex].transform.position);
 		MenuController.Instance.HideMenu();
 		UIHandler.Instance.ShowGameUI();

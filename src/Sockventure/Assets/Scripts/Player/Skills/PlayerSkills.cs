@@ -18,6 +18,7 @@ public class PlayerSkills : MonoBehaviour
     private bool doubleJumpSkill;
     private bool dashSkill;
     private bool stompSkill;
+    private bool glideSkill;
 
     private void Awake()
     {
@@ -79,6 +80,7 @@ public class PlayerSkills : MonoBehaviour
             case Skill.STOMP:
                 if (GameOptions.Instance.GetSpeedrunMode()) { return stompSkill; }
                 else { return PlayerDataHandler.Instance.GetCurrentSaveFile().stompSkill; }
+            case Skill.GLIDE: return glideSkill;
         }
         return false;
     }
@@ -102,6 +104,9 @@ public class PlayerSkills : MonoBehaviour
             case Skill.STOMP:
                 PlayerDataHandler.Instance.GetCurrentSaveFile().stompSkill = true;
                 stompSkill = true;
+                break;
+            case Skill.GLIDE:
+                glideSkill = true;
                 break;
         }
 

@@ -1,0 +1,11 @@
+// The player's movement (issue 9): the stomp's load curve, which PlayerStomp evaluates while the stomp loads (from hovering
+// to the stomp's full speed).
+using UnityEngine;
+
+public static partial class GameScene
+{
+    static void AddMovement()
+    {
+        Player.GetComponent<PlayerStomp>().StompLoadCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+    }
+}
