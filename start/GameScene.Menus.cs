@@ -9,13 +9,6 @@ public static partial class GameScene
     public static Menu InGameMenu;
     public static SelectChapterButton[] DarkChapterButtons;
 
-    static Button MenuRow(string name, Transform parent, float x, float y, UnityEngine.Events.UnityAction click)
-    {
-        var b = At(name, parent, x, y).AddComponent<Button>();
-        if (click != null) b.onClick.AddListener(click);
-        return b;
-    }
-
     static void AddMenus()
     {
         Transform r = Root.transform, handler = r.Find("MenuHandler");
@@ -50,20 +43,9 @@ public static partial class GameScene
         var darkSelect = dark.AddComponent<ChapterSelect>();
         DarkChapterButtons = Many(DarkChapters, i =>
         {
-            var b = MenuRow("Dark Chapter " + (i + 1), dark.transform, 3 * i, -3, null).gameObject.AddComponent<SelectChapterButton>();
-            Transform t = b.transform;
-            b.gameObject.AddComponent<Animator>();
+            var b = ChapterButton("Dark Chapter " + (i + 1), dark.transform, 3 * i, -3, i, "bestTimeText deathCountText", 2, gm.StartSelectedDarkWorldChapter);
             b.gameObject.AddComponent<DarkChapterButton>();
-            b.GetComponent<Button>().onClick.AddListener(b.OnPress);
-            b.onPress.AddListener(() => { ChapterSelectMenu.CloseMenu(); gm.StartSelectedDarkWorldChapter(); });
-            Set(b, "chapterIndex", i);
             Set(b, "isDarkChapter", true);
-            GameObject stats = Off("Stats", t);
-            Set(b, "chapterStats", stats);
-            Set(b, "chapterLock", Off("Lock", t));
-            foreach (string f in "bestTimeText deathCountText".Split(' ')) Set(b, f, Text(f, stats.transform));
-            foreach (string f in "chapterImage chapterSelectIndicator blackFadeImage".Split(' ')) Set(b, f, Add<Image>(f, t));
-            Set(b, "challengeStars", Many(2, s => Add<Image>("Star " + (s + 1), stats.transform)));
             return b;
         });
         Set(darkSelect, "chapters", DarkChapterButtons);

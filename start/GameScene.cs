@@ -189,43 +189,22 @@ public static partial class GameScene
             m.gameObject.SetActive(false);
             return m;
         }
-        Button NewButton(string name, Transform parent, float x, float y, UnityEngine.Events.UnityAction click)
-        {
-            var b = At(name, parent, x, y).AddComponent<Button>();
-            b.onClick.AddListener(click);
-            return b;
-        }
         StartMenu = NewMenu("Start Menu");
         MainMenu = NewMenu("Main Menu");
         ChapterSelectMenu = NewMenu("Chapter Select", typeof(ChapterSelect));
 
-        Button press = NewButton("Press Start", StartMenu.transform, 0, 0, () => { StartMenu.CloseMenu(); handler.OpenMainMenu(); });
+        Button press = MenuRow("Press Start", StartMenu.transform, 0, 0, () => { StartMenu.CloseMenu(); handler.OpenMainMenu(); });
         StartMenu.OnOpen.AddListener(() => events.SetSelectedGameObject(press.gameObject));
 
-        var start = NewButton("Start", MainMenu.transform, 0, 0, null).gameObject.AddComponent<StartGameButton>();
+        var start = MenuRow("Start", MainMenu.transform, 0, 0, null).gameObject.AddComponent<StartGameButton>();
         start.GetComponent<Button>().onClick.AddListener(start.ButtonPressed);
         start.StartGame.AddListener(() => { MainMenu.CloseMenu(); gm.StartIntroAnimation(); });
         start.OpenChapterSelect.AddListener(() => { MainMenu.CloseMenu(); handler.OpenChapterSelectMenu(); });
-        NewButton("Quit", MainMenu.transform, 0, -1, Application.Quit);
+        MenuRow("Quit", MainMenu.transform, 0, -1, Application.Quit);
         MainMenu.OnCancelPress.AddListener(() => { MainMenu.CloseMenu(); handler.OpenStartMenu(); });
 
         var select = ChapterSelectMenu.GetComponent<ChapterSelect>();
-        var chapters = Many(Chapters, i =>
-        {
-            var b = NewButton("Chapter " + (i + 1), select.transform, 3 * i, 0, null).gameObject.AddComponent<SelectChapterButton>();
-            Transform t = b.transform;
-            b.gameObject.AddComponent<Animator>();
-            b.GetComponent<Button>().onClick.AddListener(b.OnPress);
-            b.onPress.AddListener(() => { ChapterSelectMenu.CloseMenu(); gm.StartSelectedChapter(); });
-            Set(b, "chapterIndex", i);
-            GameObject chapterStats = Off("Stats", t);
-            Set(b, "chapterStats", chapterStats);
-            Set(b, "chapterLock", Off("Lock", t));
-            foreach (string f in "bestTimeText coinsCollectedText deathCountText".Split(' ')) Set(b, f, Text(f, chapterStats.transform));
-            foreach (string f in "chapterImage chapterSelectIndicator blackFadeImage".Split(' ')) Set(b, f, Add<Image>(f, t));
-            Set(b, "challengeStars", Many(3, s => Add<Image>("Star " + (s + 1), chapterStats.transform)));
-            return b;
-        });
+        var chapters = Many(Chapters, i => ChapterButton("Chapter " + (i + 1), select.transform, 3 * i, 0, i, "bestTimeText coinsCollectedText deathCountText", 3, gm.StartSelectedChapter));
         Set(select, "chapters", chapters);
         Set(select, "menu", ChapterSelectMenu);
         ChapterSelectMenu.OnCancelPress.AddListener(() => { ChapterSelectMenu.CloseMenu(); handler.OpenMainMenu(); });
@@ -253,6 +232,32 @@ public static partial class GameScene
 
         Root.SetActive(true);
         if (PlayerDataHandler.Instance.saveSlots.Count == 0) PlayerDataHandler.Instance.saveSlots.AddRange(Many(3, i => new SaveData(i)));
+    }
+
+    // A menu row: a button at its place in the menu, pressing it does click.
+    static Button MenuRow(string name, Transform parent, float x, float y, UnityEngine.Events.UnityAction click)
+    {
+        var b = At(name, parent, x, y).AddComponent<Button>();
+        if (click != null) b.onClick.AddListener(click);
+        return b;
+    }
+
+    // A chapter select row: its button, stats texts, lock, images and challenge stars; pressing it starts the chapter.
+    static SelectChapterButton ChapterButton(string name, Transform parent, float x, float y, int index, string texts, int stars, UnityEngine.Events.UnityAction start)
+    {
+        var b = MenuRow(name, parent, x, y, null).gameObject.AddComponent<SelectChapterButton>();
+        Transform t = b.transform;
+        b.gameObject.AddComponent<Animator>();
+        b.GetComponent<Button>().onClick.AddListener(b.OnPress);
+        b.onPress.AddListener(() => { ChapterSelectMenu.CloseMenu(); start(); });
+        Set(b, "chapterIndex", index);
+        GameObject chapterStats = Off("Stats", t);
+        Set(b, "chapterStats", chapterStats);
+        Set(b, "chapterLock", Off("Lock", t));
+        foreach (string f in texts.Split(' ')) Set(b, f, Text(f, chapterStats.transform));
+        foreach (string f in "chapterImage chapterSelectIndicator blackFadeImage".Split(' ')) Set(b, f, Add<Image>(f, t));
+        Set(b, "challengeStars", Many(stars, s => Add<Image>("Star " + (s + 1), chapterStats.transform)));
+        return b;
     }
 
     // The player: its controller, abilities, colliders and skeleton.

@@ -19,13 +19,6 @@ public class LevelObjects1Tests
         return box.gameObject.AddComponent<T>();
     }
 
-    static AnimationReferenceAsset Anim(string name)
-    {
-        var a = ScriptableObject.CreateInstance<AnimationReferenceAsset>();
-        a.name = name;
-        return a;
-    }
-
     static void Set(object target, string field, object value) => Host.Scene.Set(target, field, value);
 
     // The persistent scene with all skills and a chapter whose room holds what level puts there, started and in GAME.
@@ -41,13 +34,13 @@ public class LevelObjects1Tests
     // A child with component T set as c's serialized field of that name.
     static T Add<T>(Component c, string field) where T : Component { var e = GameScene.Add<T>(field, c.transform); Set(c, field, e); return e; }
     static void Walk(float seconds, float x = 1f) { Host.Pad.Hold("Move Horizontal", x, seconds); Host.Engine.Run(seconds); }
-    static void Anims(Component c, string names) { foreach (string f in names.Split(' ')) Set(c, f + "Animation", Anim(f)); }
+    static void Anims(Component c, string names) { foreach (string f in names.Split(' ')) Set(c, f + "Animation", Levels.Anim(f)); }
     static void Sounds(Component c, string fields) { foreach (string f in fields.Split(' ')) Add<FMODUnity.StudioEventEmitter>(c, f); }
 
     [Fact]
     public void JumpPadLaunchesPlayerWhoRunsOntoIt()
     {
-        Play(room => { var pad = Box<JumpPad>(room, 2f, 0f); pad.idleAnimation = Anim("idle"); pad.launchAnimation = Anim("launch"); });
+        Play(room => { var pad = Box<JumpPad>(room, 2f, 0f); pad.idleAnimation = Levels.Anim("idle"); pad.launchAnimation = Levels.Anim("launch"); });
         Walk(0.4f);
         Host.Engine.Run(0.15f);
         Assert.Equal(Player.PlayerState.JUMPPAD, P.playerState);
@@ -73,7 +66,7 @@ public class LevelObjects1Tests
         Play(room =>
         {
             pad = Box<JumpPadDestroyable>(room, 2f, 0f);
-            pad.idleAnimation = Anim("idle"); pad.launchAnimation = Anim("launch");
+            pad.idleAnimation = Levels.Anim("idle"); pad.launchAnimation = Levels.Anim("launch");
             Set(pad, "jumpPadGraphics", GameScene.Make("Graphics", pad.transform));
             Set(pad, "platformCollider", Add<BoxCollider2D>(pad, "platformCollider"));
             Sounds(pad, "launchSoundEvent explodeSoundEvent");

@@ -36,6 +36,14 @@ public static class Levels
         RunUntil(() => gm.IsGameState(GameManager.GameState.GAME), 10f);
     }
 
+    // A Spine animation asset named as the art would name it.
+    public static Spine.Unity.AnimationReferenceAsset Anim(string name)
+    {
+        var a = ScriptableObject.CreateInstance<Spine.Unity.AnimationReferenceAsset>();
+        a.name = name;
+        return a;
+    }
+
     // Runs frames until the condition holds or the seconds are over; returns whether it held.
     public static bool RunUntil(Func<bool> done, float seconds)
     {

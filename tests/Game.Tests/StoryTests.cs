@@ -23,13 +23,6 @@ public class StoryTests
         return box.gameObject.AddComponent<T>();
     }
 
-    static AnimationReferenceAsset Anim(string name)
-    {
-        var a = ScriptableObject.CreateInstance<AnimationReferenceAsset>();
-        a.name = name;
-        return a;
-    }
-
     static void Set(object target, string field, object value) => Host.Scene.Set(target, field, value);
 
     // The Kid at x, with its skeleton (idle), animations and sounds.
@@ -41,7 +34,7 @@ public class StoryTests
         kid.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
         kid.transform.position = new Vector3(x, 0f, 0f);
         GameScene.Add<SkeletonAnimation>("Skeleton", kid.transform).AnimationName = "Kid_Idle";
-        foreach (string a in "idle run slide collect openDoor".Split(' ')) Set(kid, a + "Animation", Anim("Kid_" + a));
+        foreach (string a in "idle run slide collect openDoor".Split(' ')) Set(kid, a + "Animation", Levels.Anim("Kid_" + a));
         foreach (string e in "collectAudioEvent slideAudioEvent".Split(' ')) Set(kid, e, kid.gameObject.AddComponent<StudioEventEmitter>());
         return kid;
     }
@@ -73,7 +66,7 @@ public class StoryTests
         Set(Washer, "buttonTransform", smash.transform);
         Set(Washer, "buttonSmashAnimator", smash);
         Set(Washer, "sockmanScreen", GameScene.Make("Sockman Screen", Washer.transform));
-        Set(Washer, "pullingSockAnimation", Anim("Kid_Story_Pullingsock"));
+        Set(Washer, "pullingSockAnimation", Levels.Anim("Kid_Story_Pullingsock"));
         foreach (string e in "washerWake lightShoot washerFall sockEating buttonSmash smashBuildUp kidFall kidScream".Split(' ')) Set(Washer, e + "Event", Washer.gameObject.AddComponent<StudioEventEmitter>());
         Set(Washer, "washerBouncing", Washer.gameObject.AddComponent<StudioEventEmitter>());
         foreach (var s in steps) s.cinematicTarget = new CinematicTarget { TargetTransform = Washer.transform, EaseInDuration = 0.2f, HoldDuration = -1f };
