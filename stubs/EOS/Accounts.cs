@@ -73,10 +73,7 @@ namespace Epic.OnlineServices.Connect
         public ExternalCredentialType Type { get; set; }
     }
 
-    public class UserLoginInfo
-    {
-        public string DisplayName { get; set; }
-    }
+    public class UserLoginInfo { }
 
     public class LoginOptions
     {

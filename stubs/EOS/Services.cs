@@ -156,8 +156,6 @@ namespace Epic.OnlineServices.Leaderboards
         public uint LeaderboardRecordIndex { get; set; }
     }
 
-    public class GetLeaderboardRecordCountOptions { }
-
     public class LeaderboardRecord
     {
         public ProductUserId UserId { get; set; }
@@ -199,8 +197,6 @@ namespace Epic.OnlineServices.Leaderboards
                 completionDelegate?.Invoke(new OnQueryLeaderboardRanksCompleteCallbackInfo { ResultCode = result });
             });
         }
-
-        public uint GetLeaderboardRecordCount(GetLeaderboardRecordCountOptions options) { return (uint)records.Count; }
 
         public Result CopyLeaderboardRecordByIndex(CopyLeaderboardRecordByIndexOptions options, out LeaderboardRecord outLeaderboardRecord)
         {

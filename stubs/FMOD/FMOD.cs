@@ -17,7 +17,7 @@ namespace FMOD.Studio
     internal class EventState
     {
         public string Path;
-        public bool Playing, Paused, Released;
+        public bool Playing, Released;
         public float Volume = 1f;
         public readonly Dictionary<string, float> Parameters = new Dictionary<string, float>();
     }
@@ -31,17 +31,9 @@ namespace FMOD.Studio
         public RESULT start() => Do(e => e.Playing = true);
         public RESULT stop(STOP_MODE mode) => Do(e => e.Playing = false);
         public RESULT release() => Do(e => e.Released = true);
-        public RESULT setPaused(bool paused) => Do(e => e.Paused = paused);
-        public RESULT getPaused(out bool paused) { paused = isValid() && s.Paused; return Res(); }
         public RESULT setVolume(float volume) => Do(e => e.Volume = volume);
         public RESULT getVolume(out float volume) { volume = isValid() ? s.Volume : 0f; return Res(); }
         public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false) => Do(e => e.Parameters[name] = value);
-        public RESULT getParameterByName(string name, out float value)
-        {
-            value = 0f;
-            if (isValid()) s.Parameters.TryGetValue(name, out value);
-            return Res();
-        }
         public RESULT getParameter(string name, out ParameterInstance instance)
         {
             instance = isValid() ? new ParameterInstance { s = s, name = name } : default;
@@ -64,13 +56,6 @@ namespace FMOD.Studio
         {
             if (!isValid()) return RESULT.ERR_INVALID_HANDLE;
             s.Parameters[name] = value;
-            return RESULT.OK;
-        }
-        public RESULT getValue(out float value)
-        {
-            value = 0f;
-            if (!isValid()) return RESULT.ERR_INVALID_HANDLE;
-            s.Parameters.TryGetValue(name, out value);
             return RESULT.OK;
         }
     }

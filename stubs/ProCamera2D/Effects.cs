@@ -59,8 +59,6 @@ namespace Com.LuisPedroFonseca.ProCamera2D
         bool? entering;
         float left;
 
-        public bool IsTransitioning => entering.HasValue;
-
         protected override void Awake() { base.Awake(); instance = this; }
 
         public void TransitionEnter() => Begin(true, DelayEnter + DurationEnter, OnTransitionEnterStarted);

@@ -53,8 +53,6 @@ namespace Com.LuisPedroFonseca.ProCamera2D
             return t;
         }
 
-        public void RemoveCameraTarget(Transform targetTransform, float duration = 0f) => CameraTargets.RemoveAll(t => t.TargetTransform == targetTransform);
-
         public void RemoveAllCameraTargets(float duration = 0f) => CameraTargets.Clear();
 
         public void ApplyInfluence(Vector2 influence) => this.influence += influence;

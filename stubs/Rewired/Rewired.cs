@@ -33,9 +33,6 @@ namespace Rewired
     {
         public Guid hardwareTypeGuid { get; internal set; }
         readonly float[] level = new float[2], until = new float[2];
-        public float vibrationLeftMotor => Motor(0);
-        public float vibrationRightMotor => Motor(1);
-        float Motor(int i) => UnityEngine.Time.unscaledTime < until[i] ? level[i] : 0f;
         public void SetVibration(int motorIndex, float motorLevel, float duration)
         {
             if (motorIndex < 0 || motorIndex > 1) return;

@@ -35,7 +35,6 @@ namespace Steamworks
     {
         static readonly Queue<Action> pending = new Queue<Action>();
         public static bool IsValid { get; private set; }
-        public static bool IsLoggedOn { get { return IsValid; } }
         public static AppId AppId { get; private set; }
         public static SteamId SteamId { get { return 76561197960265729UL; } }
         public static string Name { get { return Environment.UserName; } }

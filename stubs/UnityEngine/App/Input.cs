@@ -16,11 +16,7 @@ namespace UnityEngine
 
     public static class Input
     {
-        public static bool GetKey(KeyCode key) => Host.Keys.held.ContainsKey(key);
         public static bool GetKeyDown(KeyCode key) => Host.Keys.down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => Host.Keys.up.Contains(key);
-        public static bool anyKey => Host.Keys.held.Count > 0;
-        public static bool anyKeyDown => Host.Keys.down.Count > 0;
 
         public static string inputString
         {
@@ -48,7 +44,6 @@ namespace Host
     {
         internal static readonly Dictionary<KeyCode, int> held = new Dictionary<KeyCode, int>();
         internal static readonly List<KeyCode> down = new List<KeyCode>();
-        internal static readonly List<KeyCode> up = new List<KeyCode>();
         static readonly List<(KeyCode key, int frames)> queued = new List<(KeyCode, int)>();
 
         static Keys() { Engine.BeforeFrame += Advance; }
@@ -72,11 +67,8 @@ namespace Host
             foreach (var (k, n) in queued)
                 if (n == 0) held.Remove(k); else held[k] = n;
             down.Clear();
-            up.Clear();
             foreach (var (k, n) in queued)
                 if (held.ContainsKey(k) && !before.Contains(k) && !down.Contains(k)) down.Add(k);
-            foreach (var k in before)
-                if (!held.ContainsKey(k)) up.Add(k);
             queued.Clear();
         }
     }

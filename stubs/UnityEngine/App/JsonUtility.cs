@@ -2,10 +2,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Text;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -14,16 +12,6 @@ namespace UnityEngine
     {
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
         public static object FromJson(string json, Type type) => string.IsNullOrEmpty(json) ? null : Fill(json, type, null);
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) => Fill(json, objectToOverwrite.GetType(), objectToOverwrite);
-
-        public static string ToJson(object obj, bool prettyPrint = false)
-        {
-            if (obj == null) return "";
-            var stream = new MemoryStream();
-            using (var w = new Utf8JsonWriter(stream, new JsonWriterOptions { Indented = prettyPrint, IndentSize = 4 }))
-                Write(w, obj, obj.GetType());
-            return Encoding.UTF8.GetString(stream.ToArray());
-        }
 
         static object Fill(string json, Type type, object target)
         {
@@ -67,38 +55,6 @@ namespace UnityEngine
                 if (e.TryGetProperty(f.Name, out var v))
                     f.SetValue(obj, Read(v, f.FieldType, f.GetValue(obj)));
             return obj;
-        }
-
-        static void Write(Utf8JsonWriter w, object v, Type t)
-        {
-            if (t == typeof(string)) { w.WriteStringValue((string)v ?? ""); return; }
-            if (v == null) { w.WriteNullValue(); return; }
-            if (t.IsEnum) { w.WriteNumberValue(Convert.ToInt64(v)); return; }
-            switch (v)
-            {
-                case bool b: w.WriteBooleanValue(b); return;
-                case float f: w.WriteNumberValue(f); return;
-                case double d: w.WriteNumberValue(d); return;
-                case decimal m: w.WriteNumberValue(m); return;
-                case ulong u: w.WriteNumberValue(u); return;
-                case char c: w.WriteNumberValue(c); return;
-            }
-            if (t.IsPrimitive) { w.WriteNumberValue(Convert.ToInt64(v)); return; }
-            var elem = ElementType(t);
-            if (elem != null)
-            {
-                w.WriteStartArray();
-                foreach (var item in (IList)v) Write(w, item, elem);
-                w.WriteEndArray();
-                return;
-            }
-            w.WriteStartObject();
-            foreach (var f in Fields(t))
-            {
-                w.WritePropertyName(f.Name);
-                Write(w, f.GetValue(v), f.FieldType);
-            }
-            w.WriteEndObject();
         }
     }
 }

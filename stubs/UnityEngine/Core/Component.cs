@@ -43,10 +43,8 @@ namespace UnityEngine
         public void StopAllCoroutines() => Host.Engine.StopCo(this, c => true);
 
         public void Invoke(string methodName, float time) => StartInvoke(methodName, time, -1);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => StartInvoke(methodName, time, repeatRate);
         public void CancelInvoke() => Host.Engine.StopCo(this, c => c.invoke != null);
         public void CancelInvoke(string methodName) => Host.Engine.StopCo(this, c => c.invoke == methodName);
-        public bool IsInvoking(string methodName) => Host.Engine.cos.Exists(c => c.owner == this && !c.done && c.invoke == methodName);
         void StartInvoke(string name, float time, float repeat) => Host.Engine.StartCo(this, Invoker(name, time, repeat), name);
         IEnumerator Invoker(string name, float time, float repeat)
         {
@@ -58,7 +56,5 @@ namespace UnityEngine
                 yield return repeat > 0 ? new WaitForSeconds(repeat) : null;
             } while (true);
         }
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

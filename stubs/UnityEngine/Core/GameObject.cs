@@ -116,7 +116,5 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) { var r = FindGameObjectsWithTag(tag); return r.Length > 0 ? r[0] : null; }
-        public static GameObject[] FindGameObjectsWithTag(string tag) => all.FindAll(g => !g.dead && g.activeInHierarchy && g.tag == tag).ToArray();
     }
 }

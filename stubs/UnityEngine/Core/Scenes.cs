@@ -58,10 +58,6 @@ namespace UnityEngine.SceneManagement
         internal static Data Get(int handle) => data.TryGetValue(handle, out var d) ? d : null;
         internal static string Key(string nameOrPath) => Path.GetFileNameWithoutExtension(nameOrPath ?? "");
 
-        public static int sceneCount => loaded.Count;
-        public static Scene GetSceneAt(int index) => loaded[index];
-        public static Scene GetActiveScene() => active;
-        public static Scene GetSceneByName(string name) => GetSceneByPath(name);
         public static Scene GetSceneByPath(string scenePath) =>
             loaded.Find(s => string.Equals(s.name, Key(scenePath), StringComparison.OrdinalIgnoreCase));
 

@@ -20,12 +20,6 @@ namespace UnityEngine
                     new Vector3(System.Math.Abs(z.x * s.x), System.Math.Abs(z.y * s.y), 0));
             }
         }
-        public bool OverlapPoint(Vector2 p)
-        {
-            Bounds b = bounds;
-            return p.x >= b.min.x && p.x <= b.max.x && p.y >= b.min.y && p.y <= b.max.y;
-        }
-        public bool IsTouching(Collider2D other) => other != null && other.Live && Live && Physics2D.Overlap(bounds, other.bounds);
     }
 
     public class BoxCollider2D : Collider2D

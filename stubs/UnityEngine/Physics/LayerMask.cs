@@ -19,11 +19,6 @@ namespace UnityEngine
             if (!layers.TryGetValue(name, out int l)) { if (next > 31) return -1; layers[name] = l = next++; }
             return l;
         }
-        public static string LayerToName(int layer)
-        {
-            foreach (var kv in layers) if (kv.Value == layer) return kv.Key;
-            return "";
-        }
         public static int GetMask(params string[] names)
         {
             int m = 0;

@@ -28,8 +28,6 @@ namespace UnityEngine
         public ContactPoint2D[] contacts;
         public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
-        public int contactCount => contacts.Length;
-        public ContactPoint2D GetContact(int i) => contacts[i];
     }
 
     public static class Physics2D

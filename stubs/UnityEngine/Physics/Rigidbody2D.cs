@@ -10,11 +10,10 @@ namespace UnityEngine
         public float angularVelocity, gravityScale = 1f, mass = 1f;
         public bool simulated = true, freezeRotation;
         public RigidbodyType2D bodyType;
-        Vector2 force; float torque; Vector2? moveTo;
+        Vector2 force; float torque;
         public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
         public float rotation { get => transform.eulerAngles.z; set => transform.rotation = Quaternion.Euler(0, 0, value); }
-        public void MovePosition(Vector2 p) { moveTo = p; }
         public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force)
         {
             if (bodyType != RigidbodyType2D.Dynamic) return;
@@ -28,8 +27,7 @@ namespace UnityEngine
 
         internal void Step(float dt)
         {
-            if (moveTo.HasValue) { position = moveTo.Value; moveTo = null; }
-            else if (bodyType == RigidbodyType2D.Dynamic)
+            if (bodyType == RigidbodyType2D.Dynamic)
             {
                 velocity += (Physics2D.gravity * gravityScale + force / mass) * dt;
                 if (!freezeRotation) angularVelocity += torque / mass * Mathf.Rad2Deg * dt;

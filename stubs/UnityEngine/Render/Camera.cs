@@ -27,20 +27,11 @@ namespace UnityEngine
             return new Vector3(l.x / (2f * h * aspect) + 0.5f, l.y / (2f * h) + 0.5f, l.z);
         }
 
-        public Vector3 ViewportToWorldPoint(Vector3 v)
-        {
-            float h = orthographicSize;
-            Vector3 l = new Vector3((v.x - 0.5f) * 2f * h * aspect, (v.y - 0.5f) * 2f * h, v.z);
-            return transform.position + transform.rotation * l;
-        }
-
         public Vector3 WorldToScreenPoint(Vector3 p)
         {
             Vector3 v = WorldToViewportPoint(p);
             return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
         }
-
-        public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z));
     }
 
     public static class RectTransformUtility

@@ -53,10 +53,7 @@ namespace UnityEngine
         public void SetColor(string name, Color value) => p.SetColor(name, value);
         public Color GetColor(string name) => p.GetColor(name);
         public void SetVector(string name, Vector4 value) => p.values[Shader.PropertyToID(name)] = value;
-        public Vector4 GetVector(string name) => p.Get<Vector4>(Shader.PropertyToID(name));
         public void SetTextureOffset(string name, Vector2 value) => p.values[Shader.PropertyToID(name + "_ST.offset")] = value;
-        public Vector2 GetTextureOffset(string name) => p.Get<Vector2>(Shader.PropertyToID(name + "_ST.offset"));
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
     }
 
     public class Texture : Object

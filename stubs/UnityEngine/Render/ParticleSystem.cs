@@ -10,8 +10,6 @@ namespace UnityEngine
 
         public bool isPlaying => playing;
         public bool isEmitting => playing;
-        public bool isPaused => paused;
-        public bool isStopped => !playing && !paused;
         public MainModule main => new MainModule(this);
 
         ParticleSystem[] Targets(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };

@@ -8,7 +8,6 @@ namespace UnityEngine
         Material[] mats;
         static readonly ConditionalWeakTable<Renderer, MaterialPropertyBlock> blocks = new ConditionalWeakTable<Renderer, MaterialPropertyBlock>();
         public bool enabled { get; set; } = true;
-        public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
 
         internal virtual Bounds LocalBounds => new Bounds(Vector3.zero, Vector3.one);
@@ -46,7 +45,6 @@ namespace UnityEngine
         public Material material { get => materials[0]; set => materials = new[] { value }; }
 
         public void SetPropertyBlock(MaterialPropertyBlock properties) => blocks.GetOrCreateValue(this).CopyFrom(properties);
-        public void GetPropertyBlock(MaterialPropertyBlock dest) => dest.CopyFrom(blocks.GetOrCreateValue(this));
     }
 
     public class MeshRenderer : Renderer { }

@@ -29,7 +29,6 @@ namespace UnityEngine.EventSystems
         [SerializeField] bool m_sendNavigationEvents = true;
         GameObject selected;
 
-        public GameObject firstSelectedGameObject { get => m_FirstSelected; set => m_FirstSelected = value; }
         public bool sendNavigationEvents { get => m_sendNavigationEvents; set => m_sendNavigationEvents = value; }
         public GameObject currentSelectedGameObject => selected;
         public bool alreadySelecting { get; private set; }
