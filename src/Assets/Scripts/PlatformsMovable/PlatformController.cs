@@ -31,7 +31,7 @@ public class PlatformController : RaycastController {
     }
 
     private Vector3 CalculatePlatformMovement() {
-        if (IsPlatformWaiting() || GlobalWaypoints == null || GlobalWaypoints.Length < 2 || Time.deltaTime <= 0) {
+        if (IsPlatformWaiting() || Time.deltaTime <= 0) {
             currentMovementSpeed = 0;
             return Vector3.zero;
         }
