@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -81,10 +82,14 @@ public class SavegameTests
         StartTests.Build();
         ToMainMenu();
         PlayerDataHandler.Instance.saveSlots.ForEach(s => { s.newGame = false; s.playerName = "kid"; });
+        SaveData done = PlayerDataHandler.Instance.saveSlots[1]; // every chapter, dark chapter, the prologue and every sock
+        foreach (ChapterData c in done.chapterDatas.Concat(done.darkChapterDatas)) { c.bestTime = 60f; c.allCoinsCollected = c.finishedUnderChallengeTime = c.finishedWithoutDying = true; }
+        for (int i = 0; i < done.acquiredSkins.Count; i++) done.acquiredSkins[i] = true;
         Move("UIVertical", 1f);
         Press("UISubmit");
         Move("UIVertical", -1f);
         Assert.Equal("kid", Text(GameScene.SaveSlotsMenu, "saveFileName"));
+        Assert.Equal("99 %", Text(GameScene.SaveSlotsMenu, "totalPercentage")); // the first commit's most: the prologue adds nothing
         Host.Pad.Hold("UIAction", 1f, 1.2f);
         Host.Engine.Run(1.5f);
         Assert.Equal("New Game", Text(GameScene.SaveSlotsMenu, "saveFileName"));

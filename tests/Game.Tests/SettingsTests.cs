@@ -172,8 +172,11 @@ public class SettingsTests
         Program.Step("UISubmit");
         Assert.Equal(("French", "fr-FR"), (I2.Loc.LocalizationManager.CurrentLanguage, I2.Loc.LocalizationManager.CurrentLanguageCode));
         Assert.Equal("DEUTSCH", Label("DEUTSCH"));
-        Assert.Equal("Menu/Chapters/CHAPTER 1", I2.Loc.LocalizationManager.GetTranslation("Menu/Chapters/CHAPTER 1"));
+        foreach (string line in new[] { "UICancel", "wait 0.3", "UICancel", "wait 0.3", "UIVertical 1", "wait 0.2", "UISubmit", "wait 0.3" }) Program.Step(line);
+        TMPro.TMP_Text chapter = GameScene.SaveSlotsMenu.transform.Find("unlockedChapter").GetComponent<TMPro.TMP_Text>();
+        Assert.Equal("Chapitre 1", chapter.text); // the save slot's Localize text, in French
         I2.Loc.LocalizationManager.CurrentLanguageCode = "en-US";
+        Assert.Equal("Chapter 1", chapter.text);
     }
 
     [Fact]
@@ -263,7 +266,7 @@ public class SettingsTests
         Program.Step("key L");
         var text = GameScene.Root.transform.Find("UI/Loc Test Canvas/Text").GetComponent<TMPro.TMP_Text>();
         Assert.True(text.isActiveAndEnabled);
-        Assert.Equal("Menu/Chapters/CHAPTER 2", text.text);
+        Assert.Equal("Chapter 2", text.text);
         Program.Step("key Alpha3");
         Assert.Equal("German", GameScene.Root.transform.Find("UI/Loc Test Canvas/Language Debug").GetComponent<TMPro.TMP_Text>().text);
         I2.Loc.LocalizationManager.CurrentLanguageCode = "en-US";
@@ -295,7 +298,7 @@ public class SettingsTests
         foreach (string line in new[] { "key K", "key K" }) Program.Step(line);
         Assert.Equal("", text.text);
         Program.Step("key J");
-        Assert.Equal("Menu/Chapters/CHAPTER 1", text.text);
+        Assert.Equal("Chapter 1", text.text);
         Program.Step("key T");
         Assert.True(canvas.Find("Tutorials").gameObject.activeSelf && canvas.Find("Tutorial 0").gameObject.activeSelf);
         Program.Step("key K");

@@ -251,7 +251,7 @@ public class PlayerDataHandler : MonoBehaviour
     {
         int completedChallenges = 0;
 
-        for (int i = 0; i < saveSlots[currentSaveSlot].chapterDatas.Count; i++)
+        for (int i = 0; i < Mathf.Min(saveSlots[currentSaveSlot].chapterDatas.Count, 7); i++)
         {
             if (saveSlots[currentSaveSlot].chapterDatas[i].bestTime > 0) { completedChallenges += 8; }
             if (saveSlots[currentSaveSlot].chapterDatas[i].allCoinsCollected) { completedChallenges++; }
@@ -259,7 +259,7 @@ public class PlayerDataHandler : MonoBehaviour
             if (saveSlots[currentSaveSlot].chapterDatas[i].finishedWithoutDying) { completedChallenges++; }
         }
 
-        for (int i = 0; i < saveSlots[currentSaveSlot].darkChapterDatas.Count; i++)
+        for (int i = 0; i < Mathf.Min(saveSlots[currentSaveSlot].darkChapterDatas.Count, 3); i++)
         {
             if (saveSlots[currentSaveSlot].darkChapterDatas[i].bestTime > 0) { completedChallenges += 3; }
             if (saveSlots[currentSaveSlot].darkChapterDatas[i].finishedUnderChallengeTime) { completedChallenges += 1; }
