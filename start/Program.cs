@@ -11,18 +11,20 @@ public static class Program
 {
     static GameManager.GameState? state;
     static readonly HashSet<Menu> openMenus = new HashSet<Menu>();
-    static readonly Dictionary<TMP_Text, string> texts = new Dictionary<TMP_Text, string>();
+    static readonly Dictionary<Component, string> texts = new Dictionary<Component, string>();
+    static GameObject selected;
 
     public static int Main()
     {
         GameScene.Build();
-        for (string line; (line = Console.ReadLine()) != null;) Step(line);
+        for (string line; !Host.Engine.Quitted && (line = Console.ReadLine()) != null;) Step(line);
         Step("wait 1");
+        Host.Engine.Quit(); // as closing the window does
         return 0;
     }
 
-    // One input line: `ACTION [VALUE [SECONDS]]` (a press, or a value held that long, one frame without SECONDS), `key NAME`
-    // or `wait SECONDS`. An input line runs one frame, a wait runs its seconds.
+    // One input line: `ACTION [VALUE [SECONDS]]` (a press, or a value held that long, one frame without SECONDS), `key NAME
+    // [SECONDS]` (held that long, one frame without) or `wait SECONDS`. An input line runs one frame, a wait runs its seconds.
     public static void Step(string line)
     {
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
@@ -32,28 +34,33 @@ public static class Program
             .Reverse().Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
         string action = string.Join(" ", words.Take(words.Length - numbers.Length));
         if (action == "wait") seconds = numbers.FirstOrDefault();
-        else if (action.StartsWith("key ")) Host.Keys.Press(Enum.Parse<KeyCode>(action.Substring(4), true));
+        else if (action.StartsWith("key ")) Host.Keys.Hold(Enum.Parse<KeyCode>(action.Substring(4), true), numbers.FirstOrDefault(1f / 60));
         else if (numbers.Length == 0) Host.Pad.Press(action);
         else Host.Pad.Hold(action, numbers[0], numbers.Length > 1 ? numbers[1] : 1f / 60);
-        for (int i = (int)Math.Ceiling(seconds * 60 - 1e-4); i > 0; i--)
+        for (int i = (int)Math.Ceiling(seconds * 60 - 1e-4); i > 0 && !Host.Engine.Quitted; i--)
         {
             Host.Engine.Step();
             foreach (string change in Changes()) Console.WriteLine(change);
         }
     }
 
-    // What changed on screen since the last call: the game state, each Menu that opened and each visible UI text.
+    // What changed on screen since the last call: the game state, each Menu that opened, the selected object, each visible UI
+    // text and each input field's text.
     public static List<string> Changes()
     {
         var changes = new List<string>();
         var gm = GameManager.Instance;
         if (gm != null && state != gm.gameState) changes.Add("[state] " + (state = gm.gameState));
+        GameObject now = UnityEngine.EventSystems.EventSystem.current?.currentSelectedGameObject;
+        if (now != selected && (selected = now) != null) changes.Add("[selected] " + now.name);
         openMenus.RemoveWhere(m => !m || !m.isActiveAndEnabled);
         foreach (Menu m in UnityEngine.Object.FindObjectsOfType<Menu>())
             if (openMenus.Add(m)) changes.Add("[menu] " + m.name);
         foreach (TMP_Text t in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
             if (t.isActiveAndEnabled && t.text.Trim() != "" && (!texts.TryGetValue(t, out string was) || was != t.text))
                 changes.Add("[text] " + t.name + ": " + (texts[t] = t.text));
+        foreach (TMP_InputField f in UnityEngine.Object.FindObjectsOfType<TMP_InputField>())
+            if (!texts.TryGetValue(f, out string was) || was != f.text) changes.Add("[text] " + f.name + ": " + (texts[f] = f.text));
         return changes;
     }
 }

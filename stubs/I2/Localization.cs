@@ -1,4 +1,4 @@
-// Stand-in for I2 Localization: languages and terms read from StreamingAssets/I2Languages.csv; Localize sets TMP texts.
+// Stand-in for I2 Localization: languages and terms read from StreamingAssets/I2Languages.csv, the chosen language kept in PlayerPrefs; Localize sets TMP texts.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,7 +14,7 @@ namespace I2.Loc
     {
         static List<(string name, string code, int column)> languages;
         static Dictionary<string, List<string>> terms;
-        static string language, languageCode;
+        static (string name, string code) lastSet; // the language set this run and the code it was set with
         internal static readonly List<LocalizationParamsManager> ParamManagers = new List<LocalizationParamsManager>();
 
         public static event Action OnLocalizeEvent;
@@ -37,9 +37,14 @@ namespace I2.Loc
                     if (row[0] != "") terms[row[0]] = row;
             }
             if (languages.Count == 0) languages.Add(("English", "en", -1));
-            language = languages[0].name;
-            languageCode = languages[0].code;
         }
+
+        // The chosen language is kept in PlayerPrefs ("I2 Language"), as I2 keeps it, so a run starts in it (else in the first); its
+        // code is the one it was set with this run, else its own.
+        static (string name, string code, int column) Current =>
+            languages.FirstOrDefault(l => l.name == PlayerPrefs.GetString("I2 Language")) is var l && l.name != null ? l : languages[0];
+        static string language => Current.name;
+        static string languageCode => language == lastSet.name ? lastSet.code : Current.code;
 
         static List<List<string>> ReadCsv(string s)
         {
@@ -99,8 +104,8 @@ namespace I2.Loc
         static void Set(string name, string code)
         {
             if (name == language && code == languageCode) return;
-            language = name;
-            languageCode = code;
+            PlayerPrefs.SetString("I2 Language", name);
+            lastSet = (name, code);
             LocalizeAll();
         }
 

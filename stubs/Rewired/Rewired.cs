@@ -1,4 +1,4 @@
-// Stand-in for Rewired: players, controllers and map categories; action states come from Host.Pad.
+// Stand-in for Rewired: players, controllers and map categories; action states come from Host.Pad and, through the enabled keyboard maps, Host.Keys.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -130,10 +130,21 @@ namespace Rewired
             return a == null || CategoryEnabled(a.categoryId);
         }
 
-        public bool GetButton(string actionName) => Active(actionName) && Host.Pad.Value(actionName) != 0f;
-        public bool GetButtonDown(string actionName) => Active(actionName) && Host.Pad.Value(actionName) != 0f && Host.Pad.Previous(actionName) == 0f;
-        public bool GetButtonUp(string actionName) => Active(actionName) && Host.Pad.Value(actionName) == 0f && Host.Pad.Previous(actionName) != 0f;
-        public float GetAxis(string actionName) => Active(actionName) ? Host.Pad.Value(actionName) : 0f;
+        // The action's value this frame or the last: Host.Pad's, else the keys held through the enabled keyboard maps (-1 to 1).
+        float Value(string actionName, bool last)
+        {
+            float pad = !Active(actionName) ? 0f : last ? Host.Pad.Previous(actionName) : Host.Pad.Value(actionName);
+            var a = ReInput.Action(actionName);
+            if (pad != 0f || a == null) return pad;
+            return Math.Clamp(maps.Where(m => m.enabled && m.controller == ReInput.keyboard).SelectMany(m => m.list)
+                .Where(e => e.actionId == a.id && (last ? Host.Keys.before.Contains(e.keyCode) : Host.Keys.held.ContainsKey(e.keyCode)))
+                .Sum(e => e.axisContribution == Pole.Negative ? -1f : 1f), -1f, 1f);
+        }
+
+        public bool GetButton(string actionName) => Value(actionName, false) != 0f;
+        public bool GetButtonDown(string actionName) => Value(actionName, false) != 0f && Value(actionName, true) == 0f;
+        public bool GetButtonUp(string actionName) => Value(actionName, false) == 0f && Value(actionName, true) != 0f;
+        public float GetAxis(string actionName) => Value(actionName, false);
         public float GetAxisRaw(string actionName) => GetAxis(actionName);
 
         public void SetVibration(int motorIndex, float motorLevel, float duration) => ReInput.joystick?.SetVibration(motorIndex, motorLevel, duration);

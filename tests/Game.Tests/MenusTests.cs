@@ -69,6 +69,14 @@ public class MenusTests
         Assert.Equal(GameManager.GameState.MAINMENU, GM.gameState);
         Assert.True(GameScene.MainMenu.isActiveAndEnabled);
         Assert.False(Loaded("Chapter1") || GameScene.Camera.enabled || GameScene.InGameMenu.isActiveAndEnabled);
+
+        float saved = Save.totalTime;
+        Do("UIVertical -1");
+        Do("UISubmit"); // Quit: the session's time is saved on the way out
+        Host.Engine.Reset();
+        GameScene.Build();
+        Host.Engine.Run(0.1f);
+        Assert.True(Save.totalTime > saved + 1f);
     }
 
     [Fact]

@@ -55,7 +55,6 @@ public class SettingsTests
     [Fact]
     public void EachRowKeepsToItsRangeAndAppliesItsValue()
     {
-        Screen.SetResolution(1920, 1080, FullScreenMode.FullScreenWindow);
         OpenSettings();
         Move("UIHorizontal", -1, 20);
         Assert.Equal(0.0001f, Bus("bus:/Master"));
@@ -94,7 +93,7 @@ public class SettingsTests
         Assert.True(GameScene.Root.GetComponentInChildren<FPSDisplay>().ShowFPS);
         Assert.False(GameScene.SettingsMenu.transform.Find("music").GetComponent<UnityEngine.UI.Toggle>().isOn);
         foreach (string row in new[] { "VSync", "Restart Button", "RumblePercentage" }) Assert.Equal(0, Row<MenuToggleButton>(row).GetCurrentSelectionIndex());
-        Screen.SetResolution(1920, 1080, FullScreenMode.FullScreenWindow);
+        Assert.Equal((FullScreenMode.ExclusiveFullScreen, 1600, 900), (Screen.fullScreenMode, Screen.width, Screen.height));
     }
 
     static string Glyph(string row) => GameScene.ControlsMenu.transform.Find(row + "/Glyph").GetComponent<UnityEngine.UI.Image>().sprite.name;
@@ -118,6 +117,12 @@ public class SettingsTests
         Assert.Equal("Keyboard_32_Full", Glyph("Keyboard/Jump"));
         Remap("Jump", KeyCode.K);
         Assert.Equal("Keyboard_107_Full", Glyph("Keyboard/Jump"));
+        Levels.Chapter(0);
+        Levels.StartChapter(0);
+        foreach (string line in new[] { "key K", "wait 0.2" }) Program.Step(line);
+        Assert.True(GameScene.Player.transform.position.y > 0.2f); // the remapped key jumps in play
+        foreach (string line in new[] { "key D 0.5", "wait 0.5" }) Program.Step(line);
+        Assert.True(GameScene.Player.transform.position.x > 1f);
 
         var player = Rewired.ReInput.players.GetPlayer(0);
         player.controllers.maps.LoadDefaultMaps(Rewired.ControllerType.Keyboard);
@@ -173,7 +178,10 @@ public class SettingsTests
         Assert.Equal(("French", "fr-FR"), (I2.Loc.LocalizationManager.CurrentLanguage, I2.Loc.LocalizationManager.CurrentLanguageCode));
         Assert.Equal("DEUTSCH", Label("DEUTSCH"));
         Assert.Equal("Menu/Chapters/CHAPTER 1", I2.Loc.LocalizationManager.GetTranslation("Menu/Chapters/CHAPTER 1"));
-        I2.Loc.LocalizationManager.CurrentLanguageCode = "en-US";
+        Host.Engine.Reset();
+        GameScene.Build();
+        Host.Engine.Run(0.1f);
+        Assert.Equal("French", I2.Loc.LocalizationManager.CurrentLanguage);
     }
 
     [Fact]

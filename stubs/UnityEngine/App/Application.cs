@@ -29,7 +29,7 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
         public static void OpenURL(string url) => Console.WriteLine("Application.OpenURL: " + url);
-        public static void Quit() => Console.WriteLine("Application.Quit");
+        public static void Quit() { Console.WriteLine("Application.Quit"); Host.Engine.Quit(); }
     }
 
     public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
@@ -42,9 +42,11 @@ namespace UnityEngine
         public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
     }
 
+    // The resolution and full-screen mode are kept in PlayerPrefs under Unity's own keys, as Unity keeps them across runs.
     public static class Screen
     {
-        static Resolution current = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+        static Resolution current => new Resolution { width = PlayerPrefs.GetInt("Screenmanager Resolution Width", 1920),
+            height = PlayerPrefs.GetInt("Screenmanager Resolution Height", 1080), refreshRate = 60 };
         public static int width => current.width;
         public static int height => current.height;
         public static Resolution currentResolution => current;
@@ -55,11 +57,12 @@ namespace UnityEngine
             new Resolution { width = 1920, height = 1080, refreshRate = 60 },
             new Resolution { width = 2560, height = 1440, refreshRate = 60 },
         };
-        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
+        public static FullScreenMode fullScreenMode => (FullScreenMode)PlayerPrefs.GetInt("Screenmanager Fullscreen mode", (int)FullScreenMode.FullScreenWindow);
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
         {
-            current = new Resolution { width = width, height = height, refreshRate = current.refreshRate };
-            fullScreenMode = fullscreenMode;
+            PlayerPrefs.SetInt("Screenmanager Resolution Width", width);
+            PlayerPrefs.SetInt("Screenmanager Resolution Height", height);
+            PlayerPrefs.SetInt("Screenmanager Fullscreen mode", (int)fullscreenMode);
         }
     }
 

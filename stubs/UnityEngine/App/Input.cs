@@ -44,6 +44,7 @@ namespace Host
     {
         internal static readonly Dictionary<KeyCode, int> held = new Dictionary<KeyCode, int>();
         internal static readonly List<KeyCode> down = new List<KeyCode>();
+        internal static List<KeyCode> before = new List<KeyCode>(); // the keys held the frame before
         static readonly List<(KeyCode key, int frames)> queued = new List<(KeyCode, int)>();
 
         static Keys() { Engine.BeforeFrame += Advance; }
@@ -57,7 +58,7 @@ namespace Host
 
         static void Advance()
         {
-            var before = new List<KeyCode>(held.Keys);
+            before = new List<KeyCode>(held.Keys);
             foreach (var k in before)
             {
                 int n = held[k];
