@@ -39,7 +39,7 @@ public static partial class GameScene
     {
         Transform c = ChapterSelectMenu.transform;
         var toggle = c.gameObject.AddComponent<DarkModeChaptersMenu>();
-        GameObject story = Make("Chapters", c), dark = Off("Dark Chapters", c);
+        GameObject story = c.Find("Chapters").gameObject, dark = Off("Dark Chapters", c);
         var darkSelect = dark.AddComponent<ChapterSelect>();
         DarkChapterButtons = Many(DarkChapters, i =>
         {
@@ -58,6 +58,7 @@ public static partial class GameScene
         Set(toggle, "darkChapterButtonToSelect", DarkChapterButtons[0].gameObject);
         Set(toggle, "eventSystem", events);
         Set(toggle, "buttonImage", Add<Image>("Dark World Glyph", c));
+        ChapterSelectMenu.OnCancelPress.AddListener(toggle.SetNormalMode); // back to the main menu in story mode
 
         // The main menu's dark world button: once the dark world is unlocked, UIAction switches the mode and the menu room.
         var menuButton = Add<DarkmodeMenuButton>("Dark World", MainMenu.transform);

@@ -204,7 +204,8 @@ public static partial class GameScene
         MainMenu.OnCancelPress.AddListener(() => { MainMenu.CloseMenu(); handler.OpenStartMenu(); });
 
         var select = ChapterSelectMenu.GetComponent<ChapterSelect>();
-        var chapters = Many(Chapters, i => ChapterButton("Chapter " + (i + 1), select.transform, 3 * i, 0, i, "bestTimeText coinsCollectedText deathCountText", 3, gm.StartSelectedChapter));
+        Transform rows = Make("Chapters", select.transform).transform;
+        var chapters = Many(Chapters, i => ChapterButton("Chapter " + (i + 1), rows, 3 * i, 0, i, "bestTimeText coinsCollectedText deathCountText", 3, gm.StartSelectedChapter));
         Set(select, "chapters", chapters);
         Set(select, "menu", ChapterSelectMenu);
         ChapterSelectMenu.OnCancelPress.AddListener(() => { ChapterSelectMenu.CloseMenu(); handler.OpenMainMenu(); });

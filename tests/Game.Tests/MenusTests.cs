@@ -111,7 +111,10 @@ public class MenusTests
         Do("UIAction");
         Assert.Equal((GameManager.GameMode.DARKWORLD, "Dark Chapter 1"), (GM.gameMode, Selected));
         Assert.True(dark.gameObject.activeSelf && !story.gameObject.activeSelf && DarkProfile);
-        Do("UIAction");
+        Do("UIVertical 1"); // the story rows are hidden
+        Assert.Equal("Dark Chapter 1", Selected);
+        Do("UICancel"); // back to the main menu in story mode, and to the chapter select again
+        Do("UISubmit");
         Assert.Equal((GameManager.GameMode.STORY, "Chapter 1"), (GM.gameMode, Selected));
         Assert.False(dark.gameObject.activeSelf || DarkProfile);
         Do("UIAction");

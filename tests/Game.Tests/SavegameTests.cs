@@ -113,14 +113,14 @@ public class SavegameTests
         Press("UISubmit");
         Press("UISubmit"); // the first slot, started
         Assert.True(GameScene.ChapterSelectMenu.gameObject.activeSelf);
-        Transform one = GameScene.ChapterSelectMenu.transform.Find("Chapter 1"), stats = one.Find("Stats");
+        Transform one = GameScene.ChapterSelectMenu.transform.Find("Chapters/Chapter 1"), stats = one.Find("Stats");
         Assert.True(stats.gameObject.activeSelf);
         Assert.Equal(new[] { "01:15", "50 %", "4" }, new[] { Text(stats, "bestTimeText"), Text(stats, "coinsCollectedText"), Text(stats, "deathCountText") });
 
         Move("UIHorizontal", 1f);
         Move("UIHorizontal", 1f);
         Assert.Equal(2, GM.GetSelectedChapter());
-        Assert.False(GameScene.ChapterSelectMenu.transform.Find("Chapter 3/Stats").gameObject.activeSelf);
+        Assert.False(GameScene.ChapterSelectMenu.transform.Find("Chapters/Chapter 3/Stats").gameObject.activeSelf);
         Press("UISubmit"); // locked: nothing opens
         Assert.True(GameScene.ChapterSelectMenu.gameObject.activeSelf);
 
