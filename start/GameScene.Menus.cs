@@ -71,12 +71,13 @@ public static partial class GameScene
         Set(menuButton, "darkMenuRoom", Off("Dark Menu Room", r.Find("MenuController")));
     }
 
-    // Event map: the main menu's button (below the left end of the row) loads the event scene.
+    // Event map: the main menu's button (below the left end of the row) loads the event scene (the one, index 0, whatever
+    // chapter was played last).
     static void AddEventMap(GameManager gm)
     {
         var b = MenuRow("Event Map", MainMenu.transform, -3, -1, null);
         var e = b.gameObject.AddComponent<EventMapButton>();
         e.lockedImage = Off("Locked", b.transform);
-        b.onClick.AddListener(() => { MainMenu.CloseMenu(); gm.StartSelectedEventMap(); });
+        b.onClick.AddListener(() => { MainMenu.CloseMenu(); gm.SetSelectedChapter(0); gm.StartSelectedEventMap(); });
     }
 }

@@ -215,6 +215,7 @@ public class MenusTests
         StartTests.Build();
         EventLevel();
         Host.Engine.Run(1f);
+        GM.SetSelectedChapter(2); // as after playing chapter 3
         Do("UISubmit");
         for (int i = 0; i < 2 && Selected != "Event Map"; i++) Do(i == 0 ? "UIHorizontal -1" : "UIVertical -1");
         Assert.Equal("Event Map", Selected);
