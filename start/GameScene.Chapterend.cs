@@ -76,12 +76,12 @@ public static partial class GameScene
         boards.playerRankText = Text("Player Rank", l);
         boards.playerTimeText = Text("Player Time", l);
         boards.playerDeathsText = Text("Player Deaths", l);
-        // The board type row: submit toggles global / friends, left and right change its text.
+        // The board type row: submit toggles its text global / friends, left and right change it, and the board shown follows it.
         var type = At("Type", l, 0, 2).AddComponent<MenuLeaderboardsSelect>();
-        type.gameObject.AddComponent<Button>().onClick.AddListener(boards.ToggleSteamLeaderboardType);
+        type.gameObject.AddComponent<Button>().onClick.AddListener(() => type.SetCurrentSelectionIndex(1 - type.GetCurrentSelectionIndex()));
         Set(type, "selectionText", Text("Selection", type.transform));
         Set(type, "selectionList", new[] { "Global", "Friends" }.ToList());
-        LeaderboardsMenu.OnOpen.AddListener(() => { UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(type.gameObject); type.OnSelect(null); });
+        LeaderboardsMenu.OnOpen.AddListener(() => { UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(type.gameObject); type.OnSelect(null); type.SetCurrentSelectionIndex(0); boards.StartCoroutine(BoardFollows(type, boards)); });
         // Back to the chapter select after this frame, so that its button does not take the same UIAction2 press again.
         LeaderboardsMenu.OnCancelPress.AddListener(() => { LeaderboardsMenu.CloseMenu(); MenuHandler.Instance.StartCoroutine(AfterFrame(MenuHandler.Instance.OpenChapterSelectMenu)); });
         var button = Add<LeaderboardsMenuButton>("Leaderboards Button", ChapterSelectMenu.transform, typeof(Image));
@@ -89,6 +89,16 @@ public static partial class GameScene
         button.OpenLeaderboards = new UnityEngine.Events.UnityEvent();
         button.OpenLeaderboards.AddListener(() => { ChapterSelectMenu.CloseMenu(); LeaderboardsMenu.OpenMenu(); });
         r.Find("DatabaseHandler").GetComponent<DatabaseHandler>().leaderboardsHandler = boards;
+    }
+
+    // While the leaderboards are open, the board type follows the row's text (both global as the chapter select opens them).
+    static System.Collections.IEnumerator BoardFollows(MenuLeaderboardsSelect type, LeaderboardsHandler boards)
+    {
+        for (int shown = 0; ;)
+        {
+            if (type.GetCurrentSelectionIndex() != shown) { shown = 1 - shown; boards.ToggleSteamLeaderboardType(); }
+            yield return null;
+        }
     }
 
     static System.Collections.IEnumerator AfterFrame(System.Action then)

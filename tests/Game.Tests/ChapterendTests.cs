@@ -128,10 +128,14 @@ public class ChapterendTests
         Assert.Equal("-", Shown(menu, "Name 2"));
         Assert.Equal("1", Shown(menu, "Player Rank"));
         Assert.Equal("0", Shown(menu, "Player Deaths"));
+        Assert.Equal("Global", Shown(menu, "Type/Selection"));
 
+        int Board() => Host.Scene.Get<int>(menu.GetComponent<LeaderboardsHandler>(), "selectedType"); // 0 global, 1 friends
         Host.Pad.Press("UISubmit");
-        Move("UIHorizontal", 1f);
-        Assert.Equal("Friends", Shown(menu, "Type/Selection"));
+        Host.Engine.Run(0.2f);
+        Assert.Equal(("Friends", 1), (Shown(menu, "Type/Selection"), Board()));
+        Move("UIHorizontal", -1f);
+        Assert.Equal(("Global", 0), (Shown(menu, "Type/Selection"), Board()));
         Assert.Equal(PlayerStatsHandler.Instance.FormatTimer(score, true), Shown(menu, "Time 1"));
         Host.Pad.Press("UIAction2");
         Host.Engine.Run(0.5f);
