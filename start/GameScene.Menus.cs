@@ -16,14 +16,16 @@ public static partial class GameScene
         var menus = r.Find("MenuController").GetComponent<MenuController>();
         var events = r.Find("EventSystem").GetComponent<EventSystem>();
 
-        // In-game menu: "Menu" during play opens it (MenuController.openInGameMenu); continue, restart the level, back to the main menu.
+        // In-game menu: "Menu" during play opens it (MenuController.openInGameMenu); continue, restart the level or the chapter, back
+        // to the main menu (saving the session's stats, as restarting the chapter does).
         InGameMenu = Add<Menu>("In Game Menu", handler);
         InGameMenu.gameObject.SetActive(false);
         Transform m = InGameMenu.transform;
         UnityEngine.Events.UnityAction resume = () => { InGameMenu.CloseMenu(); gm.ContinueGameFromInGameMenu(); };
         Button first = MenuRow("Continue", m, 0, 0, resume);
         MenuRow("Restart Level", m, 0, -1, () => { InGameMenu.CloseMenu(); gm.RestartLevel(); });
-        MenuRow("Main Menu", m, 0, -2, () => { InGameMenu.CloseMenu(); menus.OpenMainMenu(); });
+        MenuRow("Restart Chapter", m, 0, -2, () => { InGameMenu.CloseMenu(); gm.ResetChapter(); });
+        MenuRow("Main Menu", m, 0, -3, () => { InGameMenu.CloseMenu(); PlayerStatsHandler.Instance.SaveStatsOnQuit(); menus.OpenMainMenu(); });
         InGameMenu.OnOpen.AddListener(() => events.SetSelectedGameObject(first.gameObject));
         InGameMenu.OnCancelPress.AddListener(resume);
         InGameMenu.OnMenuPress.AddListener(resume);

@@ -64,11 +64,28 @@ public class MenusTests
         Do("Menu");
         Do("UIVertical -1");
         Do("UIVertical -1");
+        Do("UIVertical -1");
         Assert.Equal("Main Menu", Selected);
         Do("UISubmit", 3f);
-        Assert.Equal(GameManager.GameState.MAINMENU, GM.gameState);
+        Assert.Equal((GameManager.GameState.MAINMENU, 1), (GM.gameState, Save.totalDeaths)); // the session's death is saved
         Assert.True(GameScene.MainMenu.isActiveAndEnabled);
         Assert.False(Loaded("Chapter1") || GameScene.Camera.enabled || GameScene.InGameMenu.isActiveAndEnabled);
+    }
+
+    [Fact]
+    public void RestartChapterSavesTheSessionAndStartsTheChapterAgain()
+    {
+        Play();
+        for (int i = 0; i < 2; i++) Do("Suicide 1 0.7", 2f); // two deaths
+        Do("Move Horizontal 1 0.5", 0.5f);
+        Do("Menu");
+        Do("UIVertical -1");
+        Do("UIVertical -1");
+        Assert.Equal("Restart Chapter", Selected);
+        Do("UISubmit");
+        Assert.True(Levels.RunUntil(() => GM.IsGameState(GameManager.GameState.GAME), 10f));
+        Assert.Equal((2, 2, 0), (Save.totalDeaths, Save.chapterDatas[0].totalDeaths, PlayerStatsHandler.Instance.GetCurrentChapterDeathCount()));
+        Assert.True(X < 0.5f && Loaded("Chapter1") && !GameScene.InGameMenu.isActiveAndEnabled);
     }
 
     [Fact]
