@@ -23,7 +23,8 @@ public static partial class GameScene
         Transform m = InGameMenu.transform;
         UnityEngine.Events.UnityAction resume = () => { InGameMenu.CloseMenu(); gm.ContinueGameFromInGameMenu(); };
         Button first = MenuRow("Continue", m, 0, 0, resume);
-        MenuRow("Restart Level", m, 0, -1, () => { InGameMenu.CloseMenu(); gm.RestartLevel(); });
+        GameObject restart = MenuRow("Restart Level", m, 0, -1, () => { InGameMenu.CloseMenu(); gm.RestartLevel(); }).gameObject;
+        restart.SetActive(r.Find("GameOptions").GetComponent<GameOptions>().GetEnableRestartButton()); // as the saved option has it
         MenuRow("Restart Chapter", m, 0, -2, () => { InGameMenu.CloseMenu(); gm.ResetChapter(); });
         MenuRow("Main Menu", m, 0, -3, () => { InGameMenu.CloseMenu(); PlayerStatsHandler.Instance.SaveStatsOnQuit(); menus.OpenMainMenu(); });
         InGameMenu.OnOpen.AddListener(() => events.SetSelectedGameObject(first.gameObject));

@@ -88,6 +88,7 @@ public class SettingsTests
         Host.Engine.Reset();
         GameScene.Build();
         Host.Engine.Run(0.1f);
+        Assert.False(GameScene.InGameMenu.transform.Find("Restart Level").gameObject.activeSelf); // before the settings open
         GameScene.SettingsMenu.OpenMenu();
         Host.Engine.Run(0.1f);
         Assert.Equal(0, GameOptions.Instance.GetVSync());
