@@ -24,7 +24,7 @@ public static partial class GameScene
         ChapterStatsScreen = c.AddComponent<ChapterStatsMenu>();
         foreach (string f in "darkWorldLogo chapterCompletedSprite chapterCompletedLoc timeCrown coins challengeObject".Split(' ')) Set(ChapterStatsScreen, f, Off(f, c.transform));
         foreach (string f in "chapterTitle timeText collectablesText deathsText challengeTimeText".Split(' ')) Set(ChapterStatsScreen, f, Text(f, c.transform));
-        Set(ChapterStatsScreen, "chapterTitleLoc", Add<Localize>("Chapter Title Loc", c.transform));
+        Set(ChapterStatsScreen, "chapterTitleLoc", Add<Localize>("Chapter Title Loc", c.transform, typeof(TextMeshProUGUI)));
         Set(ChapterStatsScreen, "missionTexts", Many(3, i => Text("Mission " + (i + 1), c.transform)));
         ChapterStatsScreen.starAnimations = Many(3, i => Add<SkeletonGraphic>("Star " + (i + 1), c.transform));
         Set(ChapterStatsScreen, "challengeBackgrounds", Many(3, i => Add<Image>("Challenge " + (i + 1), c.transform)));

@@ -32,7 +32,7 @@ public static partial class GameScene
         Set(slots, "deleteButton", Add<Image>("Delete", s));
         Set(slots, "deleteButtonAudioEvent", s.gameObject.AddComponent<StudioEventEmitter>());
         foreach (string f in "saveFileName totalPercentage totalTime totalCoins totalDeath".Split(' ')) Set(slots, f, Text(f, s));
-        Set(slots, "unlockedChapter", Add<Localize>("unlockedChapter", s));
+        Set(slots, "unlockedChapter", Add<Localize>("unlockedChapter", s, typeof(TextMeshProUGUI)));
         Set(slots, "socks", Many(20, i => Add<Image>("Sock " + (i + 1), s)).ToList());
         Set(slots, "sockSprites", new Sprite[20].ToList());
         Set(slots, "newGameString", (LocalizedString)"New Game");

@@ -16,7 +16,7 @@ public static partial class GameScene
         {
             GameObject bubble = Off(who + " Bubble", canvas);
             Set(ending, who + "Bubble", bubble);
-            Set(ending, who + "Text", Add<I2.Loc.Localize>("Text", bubble.transform));
+            Set(ending, who + "Text", Add<I2.Loc.Localize>("Text", bubble.transform, typeof(TMPro.TextMeshProUGUI)));
         }
         Set(ending, "kidBubbleAnimation", Add<Spine.Unity.SkeletonGraphic>("Kid Animation", canvas.Find("kid Bubble")));
         Set(ending, "theEndText", Off("The End", canvas));

@@ -171,9 +171,12 @@ public class StoryTests
         Press("Jump"); // the gameplay map is on: the A button is Jump
         Assert.True(Levels.RunUntil(() => GM.IsGameState(GameManager.GameState.ENDING), 10f));
         Host.Engine.Run(2.5f);
+        string Said(string who) => GameScene.Root.transform.Find("UI/Ending Canvas/" + who + " Bubble/Text").GetComponent<TMPro.TMP_Text>().text;
         Assert.True(Shown("Ending Canvas/kid Bubble"));
+        Assert.Equal("Ending/1", Said("kid"));
         Press("UISubmit", 1f);
         Assert.True(Shown("Ending Canvas/mom Bubble") && !Shown("Ending Canvas/kid Bubble"));
+        Assert.Equal("Ending/2", Said("mom"));
         Press("UISubmit", 2f);
         Assert.True(Shown("Ending Canvas/The End"));
         Assert.True(Levels.RunUntil(() => Shown("Ending Stats"), 10f));
