@@ -65,7 +65,12 @@ public static partial class GameScene
         Set(chapterStart, "eventSystem", events);
         Set(chapterStart, "startButton", startButton.gameObject);
         Set(chapterStart, "continueButton", continueButton.gameObject);
-        startButton.onClick.AddListener(() => { ChapterStartMenu.CloseMenu(); gm.StartSelectedChapter(); });
+        startButton.onClick.AddListener(() => { ChapterStartMenu.CloseMenu(); chapterStart.StartChapter.Invoke(); });
+        // Chapter 1 starts with a cutscene: its camera targets, the next on each submit once the first has held, then the chapter.
+        var cutscene = Add<CinematicCutscene>("Chapter 1 Cutscene", Make("Cutscene", r).transform, typeof(SpriteRenderer));
+        cutscene.GetComponent<SpriteRenderer>().enabled = false;
+        Set(cutscene, "cinematicTargets", Many(3, i => new Com.LuisPedroFonseca.ProCamera2D.CinematicTarget { TargetTransform = At("Target " + (i + 1), cutscene.transform, 5 * (i + 1), 0).transform, EaseInDuration = 0.5f, HoldDuration = i == 0 ? 1f : -1f }));
+        chapterStart.StartChapter.AddListener(() => { if (gm.GetSelectedChapter() == 0) cutscene.StartCinematic(); else gm.StartSelectedChapter(); });
         continueButton.onClick.AddListener(() => { ChapterStartMenu.CloseMenu(); gm.ContinueSelectedChapter(); });
         ChapterStartMenu.OnOpen.AddListener(() => { title.SetChapterTitle(); chapterStart.SetContinueButton(); });
         ChapterStartMenu.OnCancelPress.AddListener(() => { ChapterStartMenu.CloseMenu(); MenuHandler.Instance.OpenChapterSelectMenu(); });

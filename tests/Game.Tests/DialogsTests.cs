@@ -158,21 +158,12 @@ public class DialogsTests
     {
         StartTests.Build();
         Levels.Chapter(0);
-        Transform anchor = GameScene.Make("Cutscene Anchor", null).transform;
-        anchor.position = new Vector3(-3f, 1f, 0f);
-        var cutscene = GameScene.Add<CinematicCutscene>("Cutscene", anchor, typeof(SpriteRenderer));
-        Set(cutscene, "cinematicTargets", new[] { 5f, 10f, 15f }.Select((x, i) =>
-        {
-            var t = GameScene.Make("Target " + i, anchor).transform;
-            t.position = new Vector3(x, 0f, 0f);
-            return new CinematicTarget { TargetTransform = t, EaseInDuration = 0.5f, HoldDuration = i == 0 ? 1f : -1f };
-        }).ToArray());
+        var save = PlayerDataHandler.Instance.GetCurrentSaveFile();
+        save.newGame = false;
+        save.chapterDatas[0].chapterUnlocked = true;
+        var cutscene = GameScene.Root.GetComponentInChildren<CinematicCutscene>(); // its targets at x = 5, 10 and 15
         Play(1f);
-        GameScene.StartMenu.CloseMenu(); // as the menu button that starts it
-        UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(null);
-        GameManager.Instance.SetSelectedChapter(0);
-        cutscene.StartCinematic();
-        Play(0.5f);
+        for (int i = 0; i < 4; i++) { Press("UISubmit"); Play(0.5f); } // the main menu, chapter select, chapter 1's popup, its Start
         Press("UISubmit"); // too early: the first target holds on its own, then the buttons wake
         Play(2f);
         Assert.Equal(new Vector3(10f, 0f, -10f), Cam);
