@@ -276,7 +276,7 @@ public static partial class GameScene
 
         const string free = "IDLE RUN WALK JUMP JUMPSTILL FALLING FALLINGSTILL DOUBLEJUMP WALLJUMP ";
         var jump = go.AddComponent<PlayerJump>();
-        jump.CanInterrupt = States(free + "SLIDING SLIDEJUMP RESETJUMP BOOSTJUMP DASHJUMP JUMPBURST DASH SHORTDASH");
+        jump.CanInterrupt = States(free + "SLIDING SLIDEJUMP RESETJUMP BOOSTJUMP DASHJUMP JUMPBURST DASH SHORTDASH JUMPPAD STOMPJUMP");
         jump.collisionMask = jump.dashJumpMask = platform;
         var dash = go.AddComponent<PlayerDash>();
         dash.CanInterrupt = States(free + "DASH DASHLOAD SHORTDASH DASHUP SHORTDASHUP DASHDIAGONAL SHORTDASHDIAGONAL LIGHTDASH WALLSLIDE");

@@ -48,6 +48,9 @@ public class LevelObjects1Tests
         Assert.True(Com.LuisPedroFonseca.ProCamera2D.ProCamera2DShake.Instance.IsShaking);
         Host.Engine.Run(0.25f);
         Assert.True(P.transform.position.y > 3f);
+        Host.Pad.Press("Jump"); // rising from the pad: a double jump
+        Host.Engine.Step();
+        Assert.Equal(Player.PlayerState.DOUBLEJUMP, P.playerState);
     }
 
     [Fact]

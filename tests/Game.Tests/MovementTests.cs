@@ -270,7 +270,7 @@ public class MovementTests
     [Fact]
     public void AStompOnGroundBouncesHigherWhileStompIsHeld()
     {
-        Play(null, Skill.STOMP);
+        Play(null, Skill.STOMP, Skill.DOUBLEJUMP);
         Host.Pad.Press("Stomp");
         Run(0.1f);
         Assert.Equal(PlayerStomp.StompState.READY, P.GetComponent<PlayerStomp>().stompState); // not from the ground
@@ -282,6 +282,10 @@ public class MovementTests
             for (int i = 0; P.playerState != Player.PlayerState.STOMPJUMP && i < 60; i++) Host.Engine.Step();
             Assert.Equal(bounce, P.GetVelocity().y, 0);
             Host.Pad.Release("Stomp");
+            Run(0.2f);
+            Host.Pad.Press("Jump"); // rising from the bounce: a double jump
+            Host.Engine.Step();
+            Assert.Equal(Player.PlayerState.DOUBLEJUMP, P.playerState);
             Run(4f);
         }
     }
