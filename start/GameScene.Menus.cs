@@ -16,14 +16,17 @@ public static partial class GameScene
         var menus = r.Find("MenuController").GetComponent<MenuController>();
         var events = r.Find("EventSystem").GetComponent<EventSystem>();
 
-        // In-game menu: "Menu" during play opens it (MenuController.openInGameMenu); continue, restart the level, back to the main menu.
+        // In-game menu: "Menu" during play opens it (MenuController.openInGameMenu); continue, restart the level or the chapter, back
+        // to the main menu (saving the session's stats, as restarting the chapter does).
         InGameMenu = Add<Menu>("In Game Menu", handler);
         InGameMenu.gameObject.SetActive(false);
         Transform m = InGameMenu.transform;
         UnityEngine.Events.UnityAction resume = () => { InGameMenu.CloseMenu(); gm.ContinueGameFromInGameMenu(); };
         Button first = MenuRow("Continue", m, 0, 0, resume);
-        MenuRow("Restart Level", m, 0, -1, () => { InGameMenu.CloseMenu(); gm.RestartLevel(); });
-        MenuRow("Main Menu", m, 0, -2, () => { InGameMenu.CloseMenu(); menus.OpenMainMenu(); });
+        GameObject restart = MenuRow("Restart Level", m, 0, -1, () => { InGameMenu.CloseMenu(); gm.RestartLevel(); }).gameObject;
+        restart.SetActive(r.Find("GameOptions").GetComponent<GameOptions>().GetEnableRestartButton()); // as the saved option has it
+        MenuRow("Restart Chapter", m, 0, -2, () => { InGameMenu.CloseMenu(); gm.ResetChapter(); });
+        MenuRow("Main Menu", m, 0, -3, () => { InGameMenu.CloseMenu(); PlayerStatsHandler.Instance.SaveStatsOnQuit(); menus.OpenMainMenu(); });
         InGameMenu.OnOpen.AddListener(() => events.SetSelectedGameObject(first.gameObject));
         InGameMenu.OnCancelPress.AddListener(resume);
         InGameMenu.OnMenuPress.AddListener(resume);
@@ -39,7 +42,7 @@ public static partial class GameScene
     {
         Transform c = ChapterSelectMenu.transform;
         var toggle = c.gameObject.AddComponent<DarkModeChaptersMenu>();
-        GameObject story = Make("Chapters", c), dark = Off("Dark Chapters", c);
+        GameObject story = c.Find("Chapters").gameObject, dark = Off("Dark Chapters", c);
         var darkSelect = dark.AddComponent<ChapterSelect>();
         DarkChapterButtons = Many(DarkChapters, i =>
         {
@@ -58,6 +61,7 @@ public static partial class GameScene
         Set(toggle, "darkChapterButtonToSelect", DarkChapterButtons[0].gameObject);
         Set(toggle, "eventSystem", events);
         Set(toggle, "buttonImage", Add<Image>("Dark World Glyph", c));
+        ChapterSelectMenu.OnCancelPress.AddListener(toggle.SetNormalMode); // back to the main menu in story mode
 
         // The main menu's dark world button: once the dark world is unlocked, UIAction switches the mode and the menu room.
         var menuButton = Add<DarkmodeMenuButton>("Dark World", MainMenu.transform);
@@ -70,12 +74,13 @@ public static partial class GameScene
         Set(menuButton, "darkMenuRoom", Off("Dark Menu Room", r.Find("MenuController")));
     }
 
-    // Event map: the main menu's button (below the left end of the row) loads the event scene.
+    // Event map: the main menu's button (below the left end of the row) loads the event scene (the one, index 0, whatever
+    // chapter was played last).
     static void AddEventMap(GameManager gm)
     {
         var b = MenuRow("Event Map", MainMenu.transform, -3, -1, null);
         var e = b.gameObject.AddComponent<EventMapButton>();
         e.lockedImage = Off("Locked", b.transform);
-        b.onClick.AddListener(() => { MainMenu.CloseMenu(); gm.StartSelectedEventMap(); });
+        b.onClick.AddListener(() => { MainMenu.CloseMenu(); gm.SetSelectedChapter(0); gm.StartSelectedEventMap(); });
     }
 }

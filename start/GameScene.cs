@@ -204,7 +204,8 @@ public static partial class GameScene
         MainMenu.OnCancelPress.AddListener(() => { MainMenu.CloseMenu(); handler.OpenStartMenu(); });
 
         var select = ChapterSelectMenu.GetComponent<ChapterSelect>();
-        var chapters = Many(Chapters, i => ChapterButton("Chapter " + (i + 1), select.transform, 3 * i, 0, i, "bestTimeText coinsCollectedText deathCountText", 3, gm.StartSelectedChapter));
+        Transform rows = Make("Chapters", select.transform).transform;
+        var chapters = Many(Chapters, i => ChapterButton("Chapter " + (i + 1), rows, 3 * i, 0, i, "bestTimeText coinsCollectedText deathCountText", 3, gm.StartSelectedChapter));
         Set(select, "chapters", chapters);
         Set(select, "menu", ChapterSelectMenu);
         ChapterSelectMenu.OnCancelPress.AddListener(() => { ChapterSelectMenu.CloseMenu(); handler.OpenMainMenu(); });
@@ -275,7 +276,7 @@ public static partial class GameScene
 
         const string free = "IDLE RUN WALK JUMP JUMPSTILL FALLING FALLINGSTILL DOUBLEJUMP WALLJUMP ";
         var jump = go.AddComponent<PlayerJump>();
-        jump.CanInterrupt = States(free + "SLIDING SLIDEJUMP RESETJUMP BOOSTJUMP DASHJUMP JUMPBURST DASH SHORTDASH");
+        jump.CanInterrupt = States(free + "SLIDING SLIDEJUMP RESETJUMP BOOSTJUMP DASHJUMP JUMPBURST DASH SHORTDASH JUMPPAD STOMPJUMP");
         jump.collisionMask = jump.dashJumpMask = platform;
         var dash = go.AddComponent<PlayerDash>();
         dash.CanInterrupt = States(free + "DASH DASHLOAD SHORTDASH DASHUP SHORTDASHUP DASHDIAGONAL SHORTDASHDIAGONAL LIGHTDASH WALLSLIDE");

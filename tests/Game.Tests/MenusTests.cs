@@ -64,9 +64,10 @@ public class MenusTests
         Do("Menu");
         Do("UIVertical -1");
         Do("UIVertical -1");
+        Do("UIVertical -1");
         Assert.Equal("Main Menu", Selected);
         Do("UISubmit", 3f);
-        Assert.Equal(GameManager.GameState.MAINMENU, GM.gameState);
+        Assert.Equal((GameManager.GameState.MAINMENU, 1), (GM.gameState, Save.totalDeaths)); // the session's death is saved
         Assert.True(GameScene.MainMenu.isActiveAndEnabled);
         Assert.False(Loaded("Chapter1") || GameScene.Camera.enabled || GameScene.InGameMenu.isActiveAndEnabled);
 
@@ -77,6 +78,22 @@ public class MenusTests
         GameScene.Build();
         Host.Engine.Run(0.1f);
         Assert.True(Save.totalTime > saved + 1f);
+    }
+
+    [Fact]
+    public void RestartChapterSavesTheSessionAndStartsTheChapterAgain()
+    {
+        Play();
+        for (int i = 0; i < 2; i++) Do("Suicide 1 0.7", 2f); // two deaths
+        Do("Move Horizontal 1 0.5", 0.5f);
+        Do("Menu");
+        Do("UIVertical -1");
+        Do("UIVertical -1");
+        Assert.Equal("Restart Chapter", Selected);
+        Do("UISubmit");
+        Assert.True(Levels.RunUntil(() => GM.IsGameState(GameManager.GameState.GAME), 10f));
+        Assert.Equal((2, 2, 0), (Save.totalDeaths, Save.chapterDatas[0].totalDeaths, PlayerStatsHandler.Instance.GetCurrentChapterDeathCount()));
+        Assert.True(X < 0.5f && Loaded("Chapter1") && !GameScene.InGameMenu.isActiveAndEnabled);
     }
 
     [Fact]
@@ -119,7 +136,10 @@ public class MenusTests
         Do("UIAction");
         Assert.Equal((GameManager.GameMode.DARKWORLD, "Dark Chapter 1"), (GM.gameMode, Selected));
         Assert.True(dark.gameObject.activeSelf && !story.gameObject.activeSelf && DarkProfile);
-        Do("UIAction");
+        Do("UIVertical 1"); // the story rows are hidden
+        Assert.Equal("Dark Chapter 1", Selected);
+        Do("UICancel"); // back to the main menu in story mode, and to the chapter select again
+        Do("UISubmit");
         Assert.Equal((GameManager.GameMode.STORY, "Chapter 1"), (GM.gameMode, Selected));
         Assert.False(dark.gameObject.activeSelf || DarkProfile);
         Do("UIAction");
@@ -220,6 +240,7 @@ public class MenusTests
         StartTests.Build();
         EventLevel();
         Host.Engine.Run(1f);
+        GM.SetSelectedChapter(2); // as after playing chapter 3
         Do("UISubmit");
         for (int i = 0; i < 2 && Selected != "Event Map"; i++) Do(i == 0 ? "UIHorizontal -1" : "UIVertical -1");
         Assert.Equal("Event Map", Selected);
