@@ -70,14 +70,6 @@ public class MenusTests
         Assert.Equal((GameManager.GameState.MAINMENU, 1), (GM.gameState, Save.totalDeaths)); // the session's death is saved
         Assert.True(GameScene.MainMenu.isActiveAndEnabled);
         Assert.False(Loaded("Chapter1") || GameScene.Camera.enabled || GameScene.InGameMenu.isActiveAndEnabled);
-
-        float saved = Save.totalTime;
-        Do("UIVertical -1");
-        Do("UISubmit"); // Quit: the session's time is saved on the way out
-        Host.Engine.Reset();
-        GameScene.Build();
-        Host.Engine.Run(0.1f);
-        Assert.True(Save.totalTime > saved + 1f);
     }
 
     [Fact]
@@ -94,6 +86,14 @@ public class MenusTests
         Assert.True(Levels.RunUntil(() => GM.IsGameState(GameManager.GameState.GAME), 10f));
         Assert.Equal((2, 2, 0), (Save.totalDeaths, Save.chapterDatas[0].totalDeaths, PlayerStatsHandler.Instance.GetCurrentChapterDeathCount()));
         Assert.True(X < 0.5f && Loaded("Chapter1") && !GameScene.InGameMenu.isActiveAndEnabled);
+
+        float saved = Save.totalTime;
+        Host.Engine.Run(2f);
+        Host.Engine.Quit(); // the window closes, as at the end of the program's input: the session's time is saved on the way out
+        Host.Engine.Reset();
+        GameScene.Build();
+        Host.Engine.Run(0.1f);
+        Assert.True(Save.totalTime > saved + 1f);
     }
 
     [Fact]
