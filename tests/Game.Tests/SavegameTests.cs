@@ -116,7 +116,7 @@ public class SavegameTests
         ToMainMenu();
         Move("UIVertical", 1f);
         Press("UISubmit");
-        Assert.Equal("Menu/Chapters/CHAPTER 2", Text(GameScene.SaveSlotsMenu, "unlockedChapter"));
+        Assert.Equal("Chapter 2", Text(GameScene.SaveSlotsMenu, "unlockedChapter"));
         Press("UISubmit"); // the first slot, started
         Assert.True(GameScene.ChapterSelectMenu.gameObject.activeSelf);
         Transform one = GameScene.ChapterSelectMenu.transform.Find("Chapters/Chapter 1"), stats = one.Find("Stats");
