@@ -30,7 +30,7 @@ public static partial class GameScene
         Set(ChapterStatsScreen, "challengeBackgrounds", Many(3, i => Add<Image>("Challenge " + (i + 1), c.transform)));
         Set(ChapterStatsScreen, "challengeLockedBG", new Sprite());
         Set(ChapterStatsScreen, "challengeUnlockedBG", new Sprite());
-        Set(ChapterStatsScreen, "chapterStrings", Many(Chapters, i => (LocalizedString)("Chapter" + (i + 1))));
+        Set(ChapterStatsScreen, "chapterStrings", Many(Chapters, i => (LocalizedString)("Menu/Chapters/CHAPTER " + (i + 1))));
         Set(ChapterStatsScreen, "darkChapterStrings", Many(DarkChapters, i => (LocalizedString)("DarkChapter" + (i + 1))));
         var next = At("Next Chapter", c.transform, 1, -3).AddComponent<Button>();
         next.onClick.AddListener(() => { ui.HideChapterStats(); gm.StartNextChapter(); });

@@ -59,6 +59,7 @@ public static partial class GameScene
         Set(toggle, "chapterButtonToSelect", c.GetComponentInChildren<SelectChapterButton>(true).gameObject);
         Set(toggle, "darkChapters", dark);
         Set(toggle, "darkChapterButtonToSelect", DarkChapterButtons[0].gameObject);
+        Plus(r.Find("MenuHandler").GetComponent<MenuHandler>(), "chapterSelectButtons", DarkChapterButtons[0].gameObject); // last: the dark world's row
         Set(toggle, "eventSystem", events);
         Set(toggle, "buttonImage", Add<Image>("Dark World Glyph", c));
         ChapterSelectMenu.OnCancelPress.AddListener(toggle.SetNormalMode); // back to the main menu in story mode

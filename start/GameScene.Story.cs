@@ -26,7 +26,6 @@ public static partial class GameScene
         Set(stats, "challengeStarCompleted", new Sprite());
         Set(stats, "challengeStarNotCompleted", new Sprite());
 
-        T[] Plus<T>(object target, string field, T more) { T[] a = Host.Scene.Get<T[]>(target, field).Append(more).ToArray(); Set(target, field, a); return a; }
         Transform r = Root.transform, cam = Camera.transform;
         var gm = r.Find("GameManager").GetComponent<GameManager>();
         var loader = r.Find("SceneLoader").GetComponent<SceneLoader>();
@@ -37,6 +36,7 @@ public static partial class GameScene
         rooms.OnFinishedTransition.AddListener((a, b) => gm.StopRoomTransition());
         ChapterRooms = Plus(gm, "chapterRooms", rooms);
         SpawnPositions = Plus(gm, "playerSpawnPositions", Add<ChapterStart>("Prologue Start", r));
+        Plus(r.Find("MenuHandler").GetComponent<MenuHandler>(), "chapterSelectButtons", ChapterSelectMenu.transform.Find("Chapters/Chapter 1").gameObject); // after the prologue: Chapter 1
         Plus(gm.chapterInfo, "chapterInfos", new ChapterInfo.ChapterInfoData { name = "Prologue", chapterIndex = Chapters, challengeTime = 600f });
         Host.Scene.Get<System.Collections.Generic.List<GameObject>>(loader.loadingScreen, "loadingScreens").Add(Off("Prologue Loading", loader.loadingScreen.transform));
         var music = r.Find("MusicHandler").GetComponent<MusicHandler>();

@@ -29,9 +29,9 @@ namespace Rewired
 
         static readonly string[,] Defaults = {
             { "Move Horizontal=D+,A-;Move Vertical=W+,S-;Move Camera Horizontal=L+,J-;Move Camera Vertical=I+,K-;Jump=Space;Dash=X;Run=F;Stomp=C;Glide=V;WallGrab=Q;Interact=E;Suicide=R;Menu=Escape;Level Select=F1",
-              "UIHorizontal=D+,A-;UISubmit=Return,Space;UICancel=Escape,Backspace;UIAction=F;UIAction2=G;UIMenu=Tab" },
+              "UIHorizontal=D+,A-;UIVertical=W+,S-;UISubmit=Return,Space;UICancel=Escape,Backspace;UIAction=F;UIAction2=G;UIMenu=Tab" },
             { "Move Horizontal=Left Stick X,D-Pad Right+,D-Pad Left-;Move Vertical=Left Stick Y,D-Pad Up+,D-Pad Down-;Move Camera Horizontal=Right Stick X;Move Camera Vertical=Right Stick Y;Jump=A;Stomp=B;Dash=X;Interact=Y;Glide=Left Shoulder;Run=Right Shoulder;WallGrab=Right Trigger;Suicide=Left Stick Button;Menu=Start;Level Select=Back",
-              "UIHorizontal=Left Stick X,D-Pad Right+,D-Pad Left-;UISubmit=A;UICancel=B;UIAction=X;UIAction2=Y;UIMenu=Start" } };
+              "UIHorizontal=Left Stick X,D-Pad Right+,D-Pad Left-;UIVertical=Left Stick Y,D-Pad Up+,D-Pad Down-;UISubmit=A;UICancel=B;UIAction=X;UIAction2=Y;UIMenu=Start" } };
 
         internal readonly List<ActionElementMap> list = new List<ActionElementMap>();
         internal Controller controller;

@@ -204,8 +204,8 @@ public class ChapterendTests
         UIHandler.Instance.HideChapterStats();
         I2.Loc.LocalizationManager.CurrentLanguage = "French"; // the title is then a localized text, not the English picture
         EndChapter(800f);
+        Assert.Equal("Chapitre " + (last + 1), Text("Chapter Title Loc"));
         I2.Loc.LocalizationManager.CurrentLanguage = "English";
-        Assert.Equal("Chapter" + (last + 1), Text("Chapter Title Loc"));
         Assert.False(Crown);
         Assert.Equal(new[] { "Star_Idl_NotCompleted", "Star_Rotate", "Star_Idl_Completed" }, new[] { Star(0), Star(1), Star(2) });
         Assert.Equal((700f, 1, true), (data.bestTime, data.bestDeaths, data.finishedWithoutDying));

@@ -167,6 +167,12 @@ public class MenusTests
         Assert.Equal((GameManager.GameMode.DARKWORLD, 2), (GM.gameMode, GM.GetCurrentChapterIndex()));
         Assert.True(Loaded("DarkChapter3") && !Loaded("Chapter3") && DarkProfile);
         Assert.True(GameScene.DarkChapterRooms[2].enabled && !GameScene.ChapterRooms[2].enabled);
+
+        MenuController.Instance.OpenChapterEnd(); // to its end, Back To Menu, and Start: the dark view on a dark row
+        Assert.True(Levels.RunUntil(() => Selected == "Back To Menu", 5f));
+        Do("UISubmit", 2f);
+        Do("UISubmit");
+        Assert.Equal("Dark Chapter 1", Selected);
     }
 
     [Fact]

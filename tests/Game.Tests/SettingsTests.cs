@@ -8,11 +8,11 @@ using Xunit;
 [Collection("Host")]
 public class SettingsTests
 {
-    // Into the settings menu from the start screen by the pad: submit, then down twice and submit on the main menu.
+    // Into the settings menu from the start screen: submit, then down twice (the pad, then the S key) and submit on the main menu.
     static void OpenSettings()
     {
         StartTests.Build();
-        foreach (string line in new[] { "wait 1", "UISubmit", "wait 0.5", "UIVertical -1", "wait 0.2", "UIVertical -1", "wait 0.2", "UISubmit", "wait 0.5" }) Program.Step(line);
+        foreach (string line in new[] { "wait 1", "UISubmit", "wait 0.5", "UIVertical -1", "wait 0.2", "key S", "wait 0.2", "UISubmit", "wait 0.5" }) Program.Step(line);
         Assert.True(GameScene.SettingsMenu.gameObject.activeInHierarchy);
     }
 

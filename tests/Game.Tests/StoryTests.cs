@@ -242,6 +242,7 @@ public class StoryTests
     {
         StartTests.Build();
         Levels.Chapter(7);
+        PlayerDataHandler.Instance.GetCurrentSaveFile().newGame = false; // past the intro: Start opens the chapter select
         Host.Engine.Run(1f);
         Press("UISubmit");
         Move("UIHorizontal", -1f);
@@ -250,6 +251,11 @@ public class StoryTests
         Assert.True(Levels.RunUntil(() => GM.IsGameState(GameManager.GameState.GAME), 10f));
         Assert.Equal(7, GM.GetCurrentChapterIndex());
         Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByPath("Chapter8").isLoaded);
+        MenuController.Instance.OpenChapterEnd(); // to its end, Back To Menu, and Start: the chapter select on a story row
+        Assert.True(Levels.RunUntil(() => Selected == "Back To Menu", 5f));
+        Press("UISubmit", 2f);
+        Press("UISubmit");
+        Assert.Equal("Chapter 1", Selected);
 
         StartTests.Build();
         SaveData save = PlayerDataHandler.Instance.GetCurrentSaveFile();

@@ -124,7 +124,7 @@ public class MenuHandler : MonoBehaviour
         }
         else if (GameManager.Instance.IsGameMode(GameManager.GameMode.DARKWORLD))
         {
-            StartCoroutine(SetButtonEndOfFrame(chapterSelectButtons[3]));
+            StartCoroutine(SetButtonEndOfFrame(chapterSelectButtons[chapterSelectButtons.Length - 1]));
         }
 
         // Mute or Play
