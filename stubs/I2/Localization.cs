@@ -42,7 +42,7 @@ namespace I2.Loc
         // The chosen language is kept in PlayerPrefs ("I2 Language"), as I2 keeps it, so a run starts in it (else in the first); its
         // code is the one it was set with this run, else its own.
         static (string name, string code, int column) Current =>
-            languages.FirstOrDefault(l => l.name == PlayerPrefs.GetString("I2 Language")) is var l && l.name != null ? l : languages[0];
+            languages.FirstOrDefault(l => l.name == PlayerPrefs.GetString("I2 Language"), languages[0]);
         static string language => Current.name;
         static string languageCode => language == lastSet.name ? lastSet.code : Current.code;
 
