@@ -28,8 +28,8 @@ public static partial class GameScene
         Set(ChapterStatsScreen, "missionTexts", Many(3, i => Text("Mission " + (i + 1), c.transform)));
         ChapterStatsScreen.starAnimations = Many(3, i => Add<SkeletonGraphic>("Star " + (i + 1), c.transform));
         Set(ChapterStatsScreen, "challengeBackgrounds", Many(3, i => Add<Image>("Challenge " + (i + 1), c.transform)));
-        Set(ChapterStatsScreen, "challengeLockedBG", new Sprite());
-        Set(ChapterStatsScreen, "challengeUnlockedBG", new Sprite());
+        Set(ChapterStatsScreen, "challengeLockedBG", Pic("Challenge Locked"));
+        Set(ChapterStatsScreen, "challengeUnlockedBG", Pic("Challenge Unlocked"));
         Set(ChapterStatsScreen, "chapterStrings", Many(Chapters, i => (LocalizedString)("Menu/Chapters/CHAPTER " + (i + 1))));
         Set(ChapterStatsScreen, "darkChapterStrings", Many(DarkChapters, i => (LocalizedString)("DarkChapter" + (i + 1))));
         var next = At("Next Chapter", c.transform, 1, -3).AddComponent<Button>();
@@ -61,7 +61,7 @@ public static partial class GameScene
         foreach (string f in "bestTimeText bestDeathsText coinsCollectedText socksCollected chapterTotalTimeText chapterTotalDeathsText darkWorldBestTimeText darkWorldBestDeathsText darkWorldTotalTimeText darkWorldTotalDeathsText totalTimeText totalDeathsText".Split(' '))
             Set(p, f, Text(f, prologue.transform));
         foreach (string f in "sock1 sock2 sock3 challenge1 challenge2 challenge3".Split(' ')) Set(p, f, Add<Image>(f, prologue.transform));
-        foreach (string f in "sockNotCollected sock1Sprite sock2Sprite sock3Sprite challengeNotCompleted challengeCompleted".Split(' ')) Set(p, f, new Sprite());
+        foreach (string f in "sockNotCollected sock1Sprite sock2Sprite sock3Sprite challengeNotCompleted challengeCompleted".Split(' ')) Set(p, f, Pic(f));
         var stats = At("Stats", MainMenu.transform, 0, -4).AddComponent<Button>();
         stats.onClick.AddListener(() => { MainMenu.CloseMenu(); StatsMenu.OpenMenu(); });
         StatsMenu.OnCancelPress.AddListener(() => { StatsMenu.CloseMenu(); MenuHandler.Instance.OpenMainMenu(); });

@@ -137,7 +137,6 @@ public static partial class GameScene
         SkinsMenu.OnCancelPress.AddListener(() => { SkinsMenu.CloseMenu(); SettingsMenu.OpenMenu(); });
         var menu = SkinsMenu.gameObject.AddComponent<SkinMenu>();
         var preview = Add<Spine.Unity.SkeletonGraphic>("Preview", SkinsMenu.transform);
-        Sprite Pic(string name) { var sp = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero); sp.name = name; return sp; }
         Set(menu, "skinLocked", Pic("Locked"));
         Set(menu, "skinButtons", Many(21, i => // the 21 skins a SaveData holds
         {

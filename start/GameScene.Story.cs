@@ -23,8 +23,8 @@ public static partial class GameScene
         var stats = s.gameObject.AddComponent<EndingStats>();
         foreach (string f in "chapterBestTimeTexts chapterBestDeathsTexts chapterCoinsPercentageTexts".Split(' ')) Set(stats, f, Many(Chapters, i => Text(f + " " + (i + 1), s)).ToList());
         foreach (string f in "chapterChallengeStar1 chapterChallengeStar2 chapterChallengeStar3".Split(' ')) Set(stats, f, Many(Chapters, i => Add<Image>(f + " " + (i + 1), s)).ToList());
-        Set(stats, "challengeStarCompleted", new Sprite());
-        Set(stats, "challengeStarNotCompleted", new Sprite());
+        Set(stats, "challengeStarCompleted", Pic("Star Completed"));
+        Set(stats, "challengeStarNotCompleted", Pic("Star Not Completed"));
 
         Transform r = Root.transform, cam = Camera.transform;
         var gm = r.Find("GameManager").GetComponent<GameManager>();

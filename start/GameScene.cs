@@ -41,6 +41,7 @@ public static partial class GameScene
     static TextMeshProUGUI Text(string name, Transform parent) => Add<TextMeshProUGUI>(name, parent);
     static T[] Many<T>(int n, Func<int, T> make) => Enumerable.Range(0, n).Select(make).ToArray();
     static void Set(object target, string field, object value) => Host.Scene.Set(target, field, value);
+    static Sprite Pic(string name) { var sp = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero); sp.name = name; return sp; }
     static T[] Plus<T>(object target, string field, T more) { T[] a = Host.Scene.Get<T[]>(target, field).Append(more).ToArray(); Set(target, field, a); return a; }
     static SceneField Scene(string name) { var s = new SceneField(); Set(s, "sceneName", name); return s; }
     static Player.PlayerState[] States(string names) => names.Split(' ').Select(Enum.Parse<Player.PlayerState>).ToArray();

@@ -55,7 +55,7 @@ public static class Program
         if (now != selected && (selected = now) != null) changes.Add("[selected] " + now.name);
         openMenus.RemoveWhere(m => !m || !m.isActiveAndEnabled);
         foreach (Menu m in UnityEngine.Object.FindObjectsOfType<Menu>())
-            if (openMenus.Add(m)) changes.Add("[menu] " + m.name);
+            if (m.isActiveAndEnabled && openMenus.Add(m)) changes.Add("[menu] " + m.name);
         foreach (TMP_Text t in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
             if (t.isActiveAndEnabled && t.text.Trim() != "" && (!texts.TryGetValue(t, out string was) || was != t.text))
                 changes.Add("[text] " + t.name + ": " + (texts[t] = t.text));

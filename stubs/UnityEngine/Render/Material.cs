@@ -74,6 +74,8 @@ namespace UnityEngine
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
 
+        Sprite() { }
+
         public Bounds bounds
         {
             get
