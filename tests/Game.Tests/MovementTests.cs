@@ -113,6 +113,30 @@ public class MovementTests
     }
 
     [Fact]
+    public void ABoostJumpLeapsTheWayThePlayerRuns()
+    {
+        Play(room => { var t = Box(room, "Boost", -3f, 0f, 2f, 2f); t.isTrigger = true; t.gameObject.AddComponent<BoostJumpTrigger>(); });
+        Host.Pad.Hold("Move Horizontal", -1f, 1f);
+        Run(0.6f);
+        Host.Pad.Press("Jump");
+        Run(1f / 60);
+        Assert.Equal(-7.5f, P.GetVelocity().x, 2); // 1.5 times the run
+    }
+
+    [Fact]
+    public void StandingStillTheStickAndTheCameraStickMoveTheView()
+    {
+        Play(null);
+        foreach (var (action, look) in new[] { ("Move Vertical", new Vector2(0f, 5f)), ("Move Camera Horizontal", new Vector2(5f, 0f)) })
+        {
+            Host.Pad.Hold(action, 1f, 0.3f);
+            Run(0.3f);
+            Assert.True(look == (Vector2)Com.LuisPedroFonseca.ProCamera2D.ProCamera2D.Instance.transform.position);
+            Run(0.1f);
+        }
+    }
+
+    [Fact]
     public void CoyoteTimeLetsAJumpStartJustAfterTheLedge()
     {
         foreach (int late in new[] { 4, 12 })
@@ -219,6 +243,20 @@ public class MovementTests
             Run(0.4f);
             Assert.Equal(dir, P.GetDashDirection());
         }
+    }
+
+    [Fact]
+    public void ADashLeftOffAHandleFacesLeft()
+    {
+        Play(room => { var h = Box(room, "Handle", -2f, 0.3f, 1f, 1f); h.isTrigger = true; h.gameObject.layer = 0; h.gameObject.AddComponent<Handle>(); }, Skill.DASH, Skill.WALLJUMP);
+        Host.Pad.Hold("Move Horizontal", -1f, 0.5f);
+        Run(1f);
+        Assert.Equal(Player.PlayerState.ONWALLHANDLE, P.playerState);
+        Host.Pad.Hold("Move Horizontal", -1f, 0.2f);
+        Host.Pad.Press("Dash");
+        Run(1f / 60);
+        Assert.Equal(Player.PlayerState.LIGHTDASH, P.playerState);
+        Assert.Equal(-1, P.GetFaceDir());
     }
 
     [Fact]

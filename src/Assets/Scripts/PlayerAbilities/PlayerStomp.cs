@@ -35,6 +35,12 @@ public class PlayerStomp : PlayerAbility, IPlayerAction
         stompingSoundInstance = FMODUnity.RuntimeManager.CreateInstance(stompingSound);
     }
 
+    void OnDestroy()
+    {
+        stompingSoundInstance.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+        stompingSoundInstance.release();
+    }
+
     public Vector2 UpdateAction(Vector2 currentVelocity, int faceDir)
     {
         velocity = currentVelocity;

@@ -289,7 +289,7 @@ public class Player : MonoBehaviour
     {
         if (controller.collisions.below)
         {
-            if (Mathf.Abs(playerInput.GetAxisRaw("Move Horizontal")) < 0.2f && playerInput.GetAxisRaw("Move Vertical") == 0)
+            if (Mathf.Abs(playerInput.GetAxisRaw("Move Horizontal")) < 0.2f && playerInput.GetAxisRaw("Move Vertical") != 0)
             {
                 if (controlCameraTimer >= 0.2f)
                 {

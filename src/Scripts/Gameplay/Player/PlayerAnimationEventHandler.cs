@@ -65,6 +65,12 @@ public class PlayerAnimationEventHandler : MonoBehaviour
 
     }
 
+    void OnDestroy()
+    {
+        playerKickAudioEvent.stop(STOP_MODE.IMMEDIATE);
+        playerKickAudioEvent.release();
+    }
+
     void HandleEvent(TrackEntry trackEntry, Spine.Event e)
     {
         if(e.Data.Name == playerKickBuildUp)

@@ -112,13 +112,13 @@ public class PlayerJump : PlayerAbility, IPlayerAction {
 
         if (player.CanBoostJump()) {
             velocity.y = maxJumpVelocity * 1.5f;
-            velocity.x = velocity.x * 1.5f * player.GetFaceDir();
+            velocity.x = Mathf.Abs(velocity.x) * 1.5f * player.GetFaceDir();
             ProCamera2DShake.Instance.Shake("SmallShake");
         }
         // Default horizontal direction
         else if (player.playerState == Player.PlayerState.SLIDEJUMP) {
             velocity.y = maxJumpVelocity;
-            velocity.x = velocity.x * player.GetFaceDir();
+            velocity.x = Mathf.Abs(velocity.x) * player.GetFaceDir();
         }
         // If player is sliding down a slope and jumping against it, then jump off the slope
         else if (controller2D.collisions.slidingDownMaxSlope) {

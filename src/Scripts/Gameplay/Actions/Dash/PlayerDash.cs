@@ -570,7 +570,7 @@ public class PlayerDash : PlayerAbility, IPlayerAction
 
         if (dashDirection.x != 0)
         {
-            player.SetFaceDir(dashDirection.x > 0 ? 1 : 0);
+            player.SetFaceDir(dashDirection.x > 0 ? 1 : -1);
         }
 
         player.SetPlayerState(Player.PlayerState.LIGHTDASH);
@@ -1031,7 +1031,7 @@ public class PlayerDash : PlayerAbility, IPlayerAction
 
             if (previousCorrectionDistanceY > 0)
             {
-                player.SetPlayerPosition(player.transform.position += correctY * (positionCorrectionAmountOnDashStop + (previousCorrectionDistanceY) + 0.015f));
+                player.SetPlayerPosition(player.transform.position += correctY * (positionCorrectionAmountOnDashStop - (previousCorrectionDistanceY) + 0.015f));
             }
         }
     }
@@ -1073,7 +1073,7 @@ public class PlayerDash : PlayerAbility, IPlayerAction
                 scanDistance = 0.1f;
             }
 
-            Vector2 rayOrigin = dashDirection.x == -1 ? colliderBounds.min : new Vector2(colliderBounds.max.x, colliderBounds.min.y);
+            Vector2 rayOrigin = dashDirection.x < 0 ? colliderBounds.min : new Vector2(colliderBounds.max.x, colliderBounds.min.y);
             RaycastHit2D hit = Physics2D.Raycast(rayOrigin, Vector2.right * dashDirection.x, scanDistance, player.controller.collisionMask);
 
             if (hit.collider != null)
@@ -1098,7 +1098,7 @@ public class PlayerDash : PlayerAbility, IPlayerAction
                 }
             }
 
-            rayOrigin = dashDirection.x == -1 ? new Vector2(colliderBounds.min.x, colliderBounds.max.y) : new Vector2(colliderBounds.max.x, colliderBounds.max.y);
+            rayOrigin = dashDirection.x < 0 ? new Vector2(colliderBounds.min.x, colliderBounds.max.y) : new Vector2(colliderBounds.max.x, colliderBounds.max.y);
             hit = Physics2D.Raycast(rayOrigin, Vector2.right * dashDirection.x, scanDistance, player.controller.collisionMask);
 
             if (hit.collider != null)

@@ -169,15 +169,22 @@ public class PlayerSkills : MonoBehaviour
         {
             case Skill.DASH:
                 PlayerDataHandler.Instance.GetCurrentSaveFile().dashSkill = false;
+                dashSkill = false;
                 break;
             case Skill.WALLJUMP:
                 PlayerDataHandler.Instance.GetCurrentSaveFile().wallJumpSkill = false;
+                wallJumpSkill = false;
                 break;
             case Skill.DOUBLEJUMP:
                 PlayerDataHandler.Instance.GetCurrentSaveFile().doubleJumpSkill = false;
+                doubleJumpSkill = false;
                 break;
             case Skill.STOMP:
                 PlayerDataHandler.Instance.GetCurrentSaveFile().stompSkill = false;
+                stompSkill = false;
+                break;
+            case Skill.GLIDE:
+                glideSkill = false;
                 break;
         }
     }
