@@ -102,7 +102,8 @@ public class CollectablesTests
     [Fact]
     public void SockUnlocksItsSkinWithPopupSongAndAchievement()
     {
-        var songs = DashIntoSock(3).GetComponents<FMODUnity.StudioEventEmitter>();
+        Sock sock = DashIntoSock(3);
+        var songs = sock.GetComponents<FMODUnity.StudioEventEmitter>();
         Assert.True(songs[0].IsPlaying());
         SaveData save = PlayerDataHandler.Instance.GetCurrentSaveFile();
         Assert.True(save.acquiredSkins[3]);
@@ -117,6 +118,9 @@ public class CollectablesTests
         Assert.Equal(3, Player.Instance.GetComponentInChildren<SkeletonChangeSkin>().GetCurrentSkinIndex());
         Assert.False(songs[0].IsPlaying());
         Assert.True(songs[1].IsPlaying());
+        GameManager.Instance.HideAllRoomObjects(); // the room is left and entered again: the saved sock stays away
+        GameManager.Instance.ShowRoomObjects();
+        Assert.False(sock.gameObject.activeSelf);
     }
 
     [Fact]
@@ -204,7 +208,7 @@ public class CollectablesTests
         return refill;
     }
 
-    // Walks right until the refill's collider is off, then waits out its respawn time.
+    // Walks right until the refill's collider is off, then waits out its respawn time; taken again, a spawn shows it at once.
     static void TakeAndWait(Component refill, float respawn)
     {
         var box = refill.GetComponent<Collider2D>();
@@ -212,6 +216,9 @@ public class CollectablesTests
         Assert.True(Levels.RunUntil(() => !box.enabled, 2f));
         Assert.False(refill.GetComponentInChildren<MeshRenderer>().enabled);
         Host.Engine.Run(respawn);
+        Assert.True(box.enabled && refill.GetComponentInChildren<MeshRenderer>().enabled);
+        ((ICollectable)refill).Collect();
+        ((ICollectable)refill).Spawn();
         Assert.True(box.enabled && refill.GetComponentInChildren<MeshRenderer>().enabled);
     }
 

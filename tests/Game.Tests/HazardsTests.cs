@@ -228,7 +228,18 @@ public class HazardsTests
     [Fact]
     public void WalkingIntoTheNextRoomShowsItHidesTheLastAndSavesCollectedCoins()
     {
-        Play(t => { TwoRooms(t); var coin = Box<CoinPickup>("Coin", t, 3f, 0f); GameScene.Add<SkeletonAnimation>("Coin Skeleton", coin.transform, typeof(MeshRenderer)); }, false);
+        Spike spike = null;
+        Play(t =>
+        {
+            TwoRooms(t);
+            var coin = Box<CoinPickup>("Coin", t, 3f, 0f);
+            GameScene.Add<SkeletonAnimation>("Coin Skeleton", coin.transform, typeof(MeshRenderer));
+            Hazards["Spike"](t);
+            spike = t.GetComponentInChildren<Spike>(true);
+            spike.transform.localPosition = new Vector3(-3f, 0f, 0f);
+            Set(spike, "waitTime", 1f);
+            Set(spike, "timeToLaunch", 1f);
+        }, false);
         Assert.True(Shown("Room 0"));
         Host.Pad.Hold("Move Horizontal", 1f);
         Assert.True(Levels.RunUntil(() => Player.transform.position.x >= 10f, 5f));
@@ -240,6 +251,10 @@ public class HazardsTests
         Assert.False(GameObject.Find("Room 0").GetComponentInChildren<ActiveLights>(true).transform.GetChild(0).gameObject.activeSelf);
         Assert.False(GameObject.Find("Room 0").GetComponentInChildren<ActiveRoom>(true).transform.GetChild(0).gameObject.activeSelf);
         Assert.Equal(1, PlayerStatsHandler.Instance.GetCoinsCollected());
+        var spikeSound = Host.Scene.Get<StudioEventEmitter>(spike, "triggerSoundEmitter");
+        spikeSound.Stop();
+        Host.Engine.Run(2.5f);
+        Assert.False(spikeSound.IsPlaying()); // the hidden room's automatic spike rests
     }
 
     [Fact]
@@ -266,6 +281,49 @@ public class HazardsTests
         Assert.True(Levels.RunUntil(() => GM.IsGameState(GameManager.GameState.GAME), 10f));
         Assert.Equal(new Vector3(10f, 0f, 0f), Player.transform.position);
         Assert.Equal((1, 1), (PlayerStatsHandler.Instance.GetCurrentChapterDeathCount(), PlayerStatsHandler.Instance.GetCoinsCollected()));
+    }
+
+    [Fact]
+    public void ABoxInTheirTriggersNeitherLaunchesTheFireNorHoldsTheCrushingWall()
+    {
+        LaunchingFire fire = null;
+        Play(t =>
+        {
+            Hazards["LaunchingFire"](t);
+            fire = t.GetComponentInChildren<LaunchingFire>(true);
+            Set(Box<CrushingWall>("Crushing Wall", t, 3f, 0f), "particleSystems", new List<ParticleSystem>());
+            Box<BoxCollider2D>("Crate", t, -10f, 0f, 0.5f, 0.5f, "Default", true).gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        });
+        GameObject.Find("Crate").transform.position = new Vector3(3f, 0f, 0f);
+        Host.Engine.Run(0.5f);
+        Assert.False(fire.GetComponentInChildren<Damager>().DamageActivated);
+        Assert.False(Player.OnCrushingWall());
+    }
+
+    [Fact]
+    public void CrusherRestartedWhileWaitingStillCrushes()
+    {
+        Play(Hazards["Crusher"]);
+        var crusher = UnityEngine.Object.FindObjectOfType<Crusher>();
+        Host.Engine.Run(0.3f);
+        crusher.RestartToStartPosition();
+        Host.Engine.Run(2f);
+        Assert.True(crusher.transform.position.y < 4f);
+    }
+
+    [Fact]
+    public void LaserFiringWhenThePlayerDiesIsHarmlessAfterTheRespawn()
+    {
+        Laser laser = null;
+        Play(t => { laser = Laser(t).GetComponent<Laser>(); UnityEngine.Object.Destroy(laser.GetComponent<ShootLaser>()); });
+        GameObject damager = laser.GetComponentInChildren<Damager>(true).gameObject;
+        laser.StartLaser(); // as a start trigger does
+        Host.Engine.Run(0.1f);
+        Assert.True(damager.activeSelf);
+        Host.Pad.Hold("Suicide", 1f, 0.6f);
+        Host.Engine.Run(2f);
+        Assert.False(Player.IsKilled);
+        Assert.False(damager.activeSelf);
     }
 
     [Fact]

@@ -210,6 +210,7 @@ public class Spike : MonoBehaviour, IActiveObject
         if(levelIndex != roomID)
         {
             skeletonAnimation.enabled = false;
+            StopAllCoroutines();
         }
     }
 

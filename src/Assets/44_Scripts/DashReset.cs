@@ -89,6 +89,8 @@ public class DashReset : MonoBehaviour, ICollectable
 		StopAllCoroutines();
 		isActive = true;
 		collected = false;
+		collider2d.enabled = true;
+		meshRenderer.enabled = true;
 		if (sparkleParticles)
 		{
 			sparkleParticles.Play();

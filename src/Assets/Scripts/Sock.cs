@@ -54,6 +54,11 @@ public class Sock : MonoBehaviour, ICollectable, IActiveObject
         snapshot = RuntimeManager.CreateInstance("snapshot:/NewSock");
     }
 
+    void OnDestroy()
+    {
+        snapshot.release();
+    }
+
     public void Collect()
     {
         if (!collected)
@@ -149,9 +154,6 @@ public class Sock : MonoBehaviour, ICollectable, IActiveObject
             {
                 gameObject.SetActive(true);
             }
-            
-
-            gameObject.SetActive(true);
         }
     }
 

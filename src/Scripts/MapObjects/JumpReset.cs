@@ -96,6 +96,8 @@ public class JumpReset : MonoBehaviour, ICollectable
         StopAllCoroutines();
         isActive = true;
         collected = false;
+        collider2d.enabled = true;
+        meshRenderer.enabled = true;
 
         
         skeletonAnimation.AnimationState.SetAnimation(0, idleAnimation, true);

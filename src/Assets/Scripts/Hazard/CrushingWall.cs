@@ -85,8 +85,11 @@ public class CrushingWall : MonoBehaviour, IActiveObject, ITriggerObject
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        playerOnThisWall = true;
-        Player.Instance.PlayerOnCrushingWall(true);
+        if (collision.CompareTag("Player"))
+        {
+            playerOnThisWall = true;
+            Player.Instance.PlayerOnCrushingWall(true);
+        }
     }
 
     private void OnTriggerStay2D(Collider2D collision)
@@ -117,7 +120,7 @@ public class CrushingWall : MonoBehaviour, IActiveObject, ITriggerObject
     {
         float distance = moveAmount.magnitude;
 
-        return moveAmount / distance;
+        return distance > 0 ? moveAmount / distance : Vector2.zero;
     }
 
     private void PlayParticles()

@@ -359,6 +359,7 @@ public class Crusher : MonoBehaviour, IActiveObject
         StopAudioEvents();
         StopAllCoroutines();
         enabled = true;
+        isActive = false;
         if (moveAtStart)
             StartMoving();
     }

@@ -264,7 +264,8 @@ public class Laser : MonoBehaviour, IActiveObject
         if (laserStarted)
         {
             laserStarted = false;
-            if (shootAnimation.Animation == skeletonAnimation.AnimationState.GetCurrent(0).Animation)
+            if (shootAnimation.Animation == skeletonAnimation.AnimationState.GetCurrent(0).Animation
+                || idleToShootAnimation.Animation == skeletonAnimation.AnimationState.GetCurrent(0).Animation)
             {
                 StopOppositeLasers();
             }
@@ -313,6 +314,7 @@ public class Laser : MonoBehaviour, IActiveObject
         skeletonAnimation.enabled = true;
         laserStarted = false;
         laserGraphics.SetActive(false);
+        damager.gameObject.SetActive(false);
         skeletonAnimation.state.SetAnimation(0, idleAnimation, true);
         StopLaserSounds();
         StopParticles();
@@ -346,10 +348,14 @@ public class Laser : MonoBehaviour, IActiveObject
     {
         if (levelIndex != roomID)
         {
+            bool firing = laserGraphics.activeSelf;
             skeletonAnimation.enabled = false;
             laserStarted = false;
             laserGraphics.SetActive(false);
-            PlayStopLaserSound();
+            if (firing)
+            {
+                PlayStopLaserSound();
+            }
             StopParticles();
         }
     }

@@ -78,8 +78,8 @@ public class LaunchingFire : MonoBehaviour, IActiveObject
 
     private void OnTriggerStay2D(Collider2D collision)
     {
-        if ((isWallFire && (Player.Instance.controller.collisions.left || Player.Instance.controller.collisions.right)) ||
-            (!isWallFire && Player.Instance.controller.collisions.below))
+        if (collision.CompareTag("Player") && ((isWallFire && (Player.Instance.controller.collisions.left || Player.Instance.controller.collisions.right)) ||
+            (!isWallFire && Player.Instance.controller.collisions.below)))
         {
             ActivateTrigger();
         }
