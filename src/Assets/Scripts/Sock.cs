@@ -154,6 +154,8 @@ public class Sock : MonoBehaviour, ICollectable, IActiveObject
             {
                 gameObject.SetActive(true);
             }
+            
+
         }
     }
 
