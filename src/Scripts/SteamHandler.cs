@@ -132,7 +132,7 @@ public class SteamHandler : MonoBehaviour
     {
         string leaderboardName = leaderboardsName + (chapterIndex+1);
 
-        if (GameManager.Instance.IsGameMode(GameManager.GameMode.DARKWORLD))
+        if (isDarkWorld)
         {
             leaderboardName = darkWorldLeaderboardsName + (chapterIndex + 1);
         }

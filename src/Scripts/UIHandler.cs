@@ -57,7 +57,7 @@ public class UIHandler : MonoBehaviour
 
     private void Update()
     {
-        if (waitInputToContinue)
+        if (waitInputToContinue && (InputController.Instance.GetPlayerInput().GetButtonDown("UISubmit") || InputController.Instance.GetPlayerInput().GetButtonDown("Jump")))
         {
             Continue();
         }

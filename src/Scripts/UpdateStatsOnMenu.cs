@@ -31,13 +31,13 @@ public class UpdateStatsOnMenu : MonoBehaviour
         if (time != 0)
         {
             TimeSpan t = TimeSpan.FromSeconds(time);
-            string newTimer = string.Format("{0}:{1:00}.{2:00}", t.Minutes, t.Seconds, t.Milliseconds / 10);
+            string newTimer = string.Format("{0}:{1:00}.{2:00}", (int)t.TotalMinutes, t.Seconds, t.Milliseconds / 10);
+            deathCountText.text = PlayerStatsHandler.Instance.GetChapterTotalDeaths(chapterIndex);
+            collectablesText.text = PlayerStatsHandler.Instance.GetChapterCoinsPercentage(chapterIndex);
             if (chapterTimeText.text != newTimer)
             {
-                // Only update stats when they are different
+                // Only update the time when it is different
                 chapterTimeText.text = newTimer;
-                deathCountText.text = PlayerStatsHandler.Instance.GetChapterTotalDeaths(chapterIndex);
-                collectablesText.text = PlayerStatsHandler.Instance.GetChapterCoinsPercentage(chapterIndex);
                 // High score text
                 if (time < lastHighScoreTime || lastHighScoreTime == 0)
                 {

@@ -73,7 +73,10 @@ namespace Epic.OnlineServices.Connect
         public ExternalCredentialType Type { get; set; }
     }
 
-    public class UserLoginInfo { }
+    public class UserLoginInfo
+    {
+        public string DisplayName { get; set; }
+    }
 
     public class LoginOptions
     {
@@ -103,23 +106,46 @@ namespace Epic.OnlineServices.Connect
 
     public delegate void OnCreateUserCallback(CreateUserCallbackInfo data);
 
+    public class CreateDeviceIdOptions
+    {
+        public string DeviceModel { get; set; }
+    }
+
+    public class CreateDeviceIdCallbackInfo
+    {
+        public Result ResultCode { get; set; }
+    }
+
+    public delegate void OnCreateDeviceIdCallback(CreateDeviceIdCallbackInfo data);
+
     public sealed class ConnectInterface
     {
+        static bool deviceIdCreated;  // kept by the device, as the service's own store keeps it
         readonly PlatformInterface platform;
         internal ConnectInterface(PlatformInterface platform) { this.platform = platform; }
 
-        // An Epic token must come from Auth (CopyUserAuthToken); a device id needs none.
+        // An Epic token must come from Auth (CopyUserAuthToken); a device id login needs no token but the device's id, made by
+        // CreateDeviceId, and the user's display name.
         public void Login(LoginOptions options, object clientData, OnLoginCallback completionDelegate)
         {
             var credentials = options?.Credentials;
             var result = credentials == null ? Result.InvalidParameters
                 : credentials.Type == ExternalCredentialType.Epic && string.IsNullOrEmpty(credentials.Token) ? Result.InvalidAuth
+                : credentials.Type == ExternalCredentialType.DeviceidAccessToken && string.IsNullOrEmpty(options.UserLoginInfo?.DisplayName) ? Result.InvalidParameters
+                : credentials.Type == ExternalCredentialType.DeviceidAccessToken && !deviceIdCreated ? Result.NotFound
                 : Result.Success;
             platform.Later(() =>
             {
                 LoggingInterface.Write("LogEOSConnect", LogLevel.Info, "Login: " + result);
                 completionDelegate?.Invoke(new LoginCallbackInfo { ResultCode = result, LocalUserId = result == Result.Success ? ProductUserId.Local : null });
             });
+        }
+
+        public void CreateDeviceId(CreateDeviceIdOptions options, object clientData, OnCreateDeviceIdCallback completionDelegate)
+        {
+            var result = string.IsNullOrEmpty(options?.DeviceModel) ? Result.InvalidParameters : deviceIdCreated ? Result.DuplicateNotAllowed : Result.Success;
+            if (result == Result.Success) deviceIdCreated = true;
+            platform.Later(() => completionDelegate?.Invoke(new CreateDeviceIdCallbackInfo { ResultCode = result }));
         }
 
         public void CreateUser(CreateUserOptions options, object clientData, OnCreateUserCallback completionDelegate)

@@ -9,7 +9,7 @@ using Epic.OnlineServices.Stats;
 
 namespace Epic.OnlineServices
 {
-    public enum Result { Success = 0, InvalidAuth = 4, InvalidParameters = 10, InvalidUser = 3, NotConfigured = 14, AlreadyConfigured = 15, NotFound = 18 }
+    public enum Result { Success = 0, InvalidAuth = 4, InvalidParameters = 10, InvalidUser = 3, NotConfigured = 14, AlreadyConfigured = 15, NotFound = 18, DuplicateNotAllowed = 24 }
 
     public enum ExternalCredentialType { Epic = 0, DeviceidAccessToken = 10 }
 

@@ -62,7 +62,7 @@ public class StartChapterButton : MonoBehaviour
 
     public void CheckButtonPress()
     {
-        if(PlayerDataHandler.Instance.GetCurrentSaveFile().chapterDatas[GameManager.Instance.GetSelectedChapter()].hasContinue)
+        if((GameManager.Instance.IsGameMode(GameManager.GameMode.DARKWORLD) ? PlayerDataHandler.Instance.GetCurrentSaveFile().darkChapterDatas : PlayerDataHandler.Instance.GetCurrentSaveFile().chapterDatas)[GameManager.Instance.GetSelectedChapter()].hasContinue)
         {
             StartOrContinue.Invoke();
         }

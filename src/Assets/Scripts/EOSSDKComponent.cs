@@ -28,6 +28,7 @@ public class EOSSDKComponent : MonoBehaviour
     private float m_PlatformTickTimer;
     private bool initialized = false;
     private bool isConnecting = false;
+    private bool deviceIdCreated = false;
     private EpicAccountId localUserId;
     private string localUserAccountIdString;
     private string localUserAccountId;
@@ -140,7 +141,23 @@ public class EOSSDKComponent : MonoBehaviour
         }
         else if (connectInterfaceCredentialType == ExternalCredentialType.DeviceidAccessToken)
         {
+            // A device id login needs the device's id, created once on this device, and a name for the user
+            if (!deviceIdCreated)
+            {
+                CreateDeviceIdOptions createDeviceIdOptions = new CreateDeviceIdOptions();
+                createDeviceIdOptions.DeviceModel = Application.platform.ToString();
+                s_PlatformInterface.GetConnectInterface().CreateDeviceId(createDeviceIdOptions, null, (CreateDeviceIdCallbackInfo cb) =>
+                {
+                    if (cb.ResultCode == Result.Success || cb.ResultCode == Result.DuplicateNotAllowed)
+                    {
+                        deviceIdCreated = true;
+                        ConnectInterfaceLogin();
+                    }
+                });
+                return;
+            }
             options.UserLoginInfo = new UserLoginInfo();
+            options.UserLoginInfo.DisplayName = PlayerDataHandler.Instance.GetCurrentSaveFile().playerName;
         }
 
         {

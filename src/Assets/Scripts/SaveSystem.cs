@@ -22,7 +22,8 @@ public static class SaveSystem
         if (File.Exists(Application.persistentDataPath + saveFileName))
         {
             BinaryFormatter bf = new BinaryFormatter();
-            FileStream file = File.Open(Application.persistentDataPath + saveFileName, FileMode.Open);
+            bf.Binder = new SaveFileBinder(typeof(List<SaveData>));
+            using FileStream file = File.Open(Application.persistentDataPath + saveFileName, FileMode.Open);
             savedGames = (List<SaveData>)bf.Deserialize(file);
 
             for (int i = 0; i < savedGames.Count; i++)

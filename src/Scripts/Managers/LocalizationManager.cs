@@ -22,7 +22,7 @@ public class LocalizationManager : MonoBehaviour
     public List<LocalizedText> localizedTexts = new List<LocalizedText>();
 
     private bool isReady;
-    private string missingTextString;
+    private string missingTextString = "Localized text not found";
 
     private Dictionary<string, string> localizedText;
 

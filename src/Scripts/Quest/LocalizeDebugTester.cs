@@ -63,6 +63,7 @@ public class LocalizeDebugTester : MonoBehaviour
                 }
                 else
                 {
+                    textIndex = localizedString.Length;
                     text.text = "";
                 }
 

@@ -50,6 +50,7 @@ public class ControlButton : MonoBehaviour
     void Awake()
     {
         playerInput = ReInput.players.GetPlayer(0);
+        text = GetComponentInChildren<TextMeshProUGUI>();
     }
 
     void Start()
@@ -212,7 +213,8 @@ public class ControlButton : MonoBehaviour
         else
         {
             
-            buttonImage.enabled = false;
+            if (buttonImage)
+                buttonImage.enabled = false;
         }
 
 

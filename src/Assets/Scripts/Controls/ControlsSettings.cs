@@ -276,6 +276,7 @@ public class ControlsSettings : MonoBehaviour
 
 
                         conflictData.responseCallback(InputMapper.ConflictResponse.Ignore);
+                        return;
                     }
 
 

@@ -527,7 +527,7 @@ public class PlayerStatsHandler : MonoBehaviour {
         }
 
         if (time >= 3600f) {
-            return span.ToString(@"hh\:mm\:ss");
+            return ((int)span.TotalHours).ToString("00") + span.ToString(@"\:mm\:ss");
         } else {
             return span.ToString(@"mm\:ss");
         }

@@ -184,6 +184,7 @@ public class PopUpHandler : MonoBehaviour {
             popupActive = false;
 
             timedDialog = false;
+            tempTime = 0;
 
             currentPopUp.SetActive(false);
 

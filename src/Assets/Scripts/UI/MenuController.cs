@@ -215,7 +215,7 @@ public class MenuController : MonoBehaviour
         ProCamera2DTransitionsFX.Instance.TransitionExit();
         PopUpHandler.Instance.StopPopUp();
 
-        StartCoroutine(WaitAndStartTransitionToMenu(1));
+        StartCoroutine(WaitAndStartTransitionToMenu(1, true));
     }
 
     public void OpenControlsMenu()
@@ -223,7 +223,7 @@ public class MenuController : MonoBehaviour
         GameManager.Instance.SetGameState(GameManager.GameState.CONTROLS);
     }
 
-    private IEnumerator WaitAndStartTransitionToMenu(float waitTime)
+    private IEnumerator WaitAndStartTransitionToMenu(float waitTime, bool toChapterSelect = false)
     {
         yield return new WaitForSecondsRealtime(waitTime);
 
@@ -252,7 +252,7 @@ public class MenuController : MonoBehaviour
         mainMenuCamera.SetActive(true);
 
         // Set to Menu
-        if (GameManager.Instance.IsDemo())
+        if (GameManager.Instance.IsDemo() || toChapterSelect)
         {
             MenuHandler.Instance.OpenChapterSelectMenu();
         }

@@ -58,7 +58,7 @@ public class ChapterData
 
         bestTime = time;
 
-        if (deaths < bestDeaths)
+        if (deaths < bestDeaths || bestDeaths == 0)
         {
             bestDeaths = deaths;
         }

@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 
@@ -13,6 +17,7 @@ public class Serializer
                 using (var file = File.OpenRead(filename))
                 {
                     var formatter = new BinaryFormatter();
+                    formatter.Binder = new SaveFileBinder(typeof(T));
                     var data = formatter.Deserialize(file) as T;
 
                     return data;
@@ -34,5 +39,52 @@ public class Serializer
             var formatter = new BinaryFormatter();
             formatter.Serialize(file, data);
         }
+    }
+}
+
+// Lets a save file name only the types that the saved class holds (the types of its fields, and of theirs), so that a changed
+// file cannot make the formatter create any other object.
+public class SaveFileBinder : SerializationBinder
+{
+    private readonly HashSet<Type> allowedTypes = new HashSet<Type>();
+
+    public SaveFileBinder(Type savedType)
+    {
+        Allow(savedType);
+    }
+
+    private void Allow(Type type)
+    {
+        if (!allowedTypes.Add(type))
+        {
+            return;
+        }
+
+        if (type.IsArray)
+        {
+            Allow(type.GetElementType());
+        }
+
+        foreach (var argument in type.GetGenericArguments())
+        {
+            Allow(argument);
+        }
+
+        foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        {
+            Allow(field.FieldType);
+        }
+    }
+
+    public override Type BindToType(string assemblyName, string typeName)
+    {
+        var type = Type.GetType(typeName + ", " + assemblyName);
+
+        if (type == null || !allowedTypes.Contains(type))
+        {
+            throw new SerializationException("Type not allowed in a save file: " + typeName);
+        }
+
+        return type;
     }
 }

@@ -138,6 +138,10 @@ public class LeaderboardsHandler : MonoBehaviour
 
             //Player Rank
             var playerScores = await leaderboard.Value.GetScoresAroundUserAsync(0, 0);
+            if (selectedType != 0)
+            {
+                return;
+            }
             if (playerScores != null)
             {
                 foreach (var entry in playerScores)
@@ -178,6 +182,10 @@ public class LeaderboardsHandler : MonoBehaviour
 
             //PlayerRank
             var playerScores = await leaderboard.Value.GetScoresAroundUserAsync(0, 0);
+            if (selectedType != 1)
+            {
+                return;
+            }
             if (playerScores != null)
             {
                 foreach (var entry in playerScores)

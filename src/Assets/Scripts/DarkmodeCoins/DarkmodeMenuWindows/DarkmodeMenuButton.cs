@@ -139,7 +139,7 @@ public class DarkmodeMenuButton : MonoBehaviour
             if (currentController != controller)
             {
                 currentController = controller;
-                if (controller.type == Rewired.ControllerType.Joystick)
+                if (controller != null && controller.type == Rewired.ControllerType.Joystick)
                 {
                     if (((Joystick)controller).hardwareTypeGuid.ToString() == "d74a350e-fe8b-4e9e-bbcd-efff16d34115")
                     {

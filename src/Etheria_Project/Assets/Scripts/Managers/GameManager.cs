@@ -452,11 +452,11 @@ public class GameManager : MonoBehaviour
 
 		if (startOnCheckpoint)
         {
-			playerSpawnPositions[currentChapterIndex].PlayStartCheckpoint();
+			(IsGameMode(GameMode.STORY) ? playerSpawnPositions : darkPlayerSpawnPositions)[currentChapterIndex].PlayStartCheckpoint();
 		}
         else
         {
-			playerSpawnPositions[currentChapterIndex].PlayStartChapter();
+			(IsGameMode(GameMode.STORY) ? playerSpawnPositions : darkPlayerSpawnPositions)[currentChapterIndex].PlayStartChapter();
 		}
 
 		PlayerStatsHandler.Instance.StartChapterTimer();

@@ -55,6 +55,7 @@ public class CinematicCutscene : MonoBehaviour
         yield return new WaitForSeconds(waitTime);
         cinematics.CinematicTargets.Clear();
         cinematics.Stop();
+        cinematics.UseNumericBoundaries = true;
         cinematics.UseLetterbox = true;
         ProCamera2DTransitionsFX.Instance.TransitionEnter();
         ProCamera2D.Instance.MoveCameraInstantlyToPosition(transform.parent.position);

@@ -302,7 +302,7 @@ public class PlayerDataHandler : MonoBehaviour
 
     public int GetLastUnlockedChapter(int saveSlot)
     {
-        for (int i = saveSlots[currentSaveSlot].chapterDatas.Count; i > 0; i--)
+        for (int i = saveSlots[saveSlot].chapterDatas.Count; i > 0; i--)
         {
             if (saveSlots[saveSlot].chapterDatas[i - 1].chapterUnlocked)
             {
