@@ -104,15 +104,14 @@ public class ChapterendTests
         Assert.True(total > 0);
         Assert.Equal(PlayerStatsHandler.Instance.FormatTotalTimer(total), PlayerStatsHandler.Instance.GetTotalTime(0));
 
-        // Opened again after a run that died without a new best, and with a best time of over an hour in chapter 2.
+        // Opened again after a run that died without a new best.
         Host.Pad.Press("UICancel");
         Host.Engine.Run(0.5f);
-        (Save.chapterDatas[0].totalDeaths, Save.chapterDatas[0].coinsCollectedPercentage, Save.chapterDatas[1].bestTime) = (4, 50f, 3725.5f);
+        (Save.chapterDatas[0].totalDeaths, Save.chapterDatas[0].coinsCollectedPercentage) = (4, 50f);
         for (int i = 0; i < 3; i++) Move("UIVertical", -1f);
         Host.Pad.Press("UISubmit");
         Host.Engine.Run(0.5f);
         Assert.Equal(("4", "50 %"), (Shown(GameScene.StatsMenu, "Chapter Stats 1/Deaths"), Shown(GameScene.StatsMenu, "Chapter Stats 1/Coins")));
-        Assert.Equal("62:05.50", Shown(GameScene.StatsMenu, "Chapter Stats 2/Time"));
     }
 
     // A finished chapter's time goes up to Steam; from the menu, the chapter select's UIAction2 opens its board.

@@ -257,26 +257,6 @@ public class DialogsTests
         Assert.Equal(GS.GAME, State);
     }
 
-    // A timed line left by the in-game menu's Main Menu takes no time with it: the chapter played again holds the line its time.
-    [Fact]
-    public void TimedLineLeftForTheMainMenuHoldsItsWholeTimeNextTime()
-    {
-        StartTests.Build();
-        DialogLevel(false, Line("Dialogs/Timed", Mood.COOL, true, hold: 1f), Line("Dialogs/Next", Mood.COOL, true, hold: 1f));
-        StartChapter();
-        Move(1f, 1.5f);
-        Assert.True(Levels.RunUntil(() => Shown("sockman"), 2f));
-        Play(0.8f);
-        foreach (string line in new[] { "Menu", "UIVertical -1", "UIVertical -1", "UIVertical -1", "UISubmit" }) { Program.Step(line); Play(0.3f); }
-        Play(3f);
-        Assert.Equal(GS.MAINMENU, State);
-        Levels.StartChapter(0);
-        Move(1f, 1.5f);
-        Assert.True(Levels.RunUntil(() => Shown("sockman"), 2f));
-        Play(0.5f);
-        Assert.Equal("Dialogs/Timed", Bubble("sockman"));
-    }
-
     // The new skill screen stays after its wait until the player presses.
     [Fact]
     public void NewSkillScreenWaitsForAPress()

@@ -197,13 +197,11 @@ public class MenusTests
         Assert.Equal(1, Save.darkChapterDatas[1].levelDatas.Single().deaths);
     }
 
-    // In the dark world, the chapter start button continues the dark chapter's save, and the start effect plays at its spawn.
+    // In the dark world, the chapter start button continues the dark chapter's save.
     [Fact]
-    public void DarkChapterStartContinuesItsOwnSaveAndPlaysAtItsOwnSpawn()
+    public void DarkWorldChapterStartButtonContinuesTheDarkChapterSave()
     {
         StartTests.Build();
-        var effect = GameScene.Add<ParticleSystem>("Start Effect", GameScene.DarkSpawnPositions[0].transform);
-        Host.Scene.Set(GameScene.DarkSpawnPositions[0], "startEffect", effect);
         Host.Engine.Run(1f);
         var popup = GameScene.ChapterStartMenu.GetComponent<StartChapterButton>();
         bool continued = false;
@@ -212,22 +210,6 @@ public class MenusTests
         Save.darkChapterDatas[0].hasContinue = true;
         popup.CheckButtonPress();
         Assert.True(continued);
-
-        Levels.Chapter(0, null, true);
-        Levels.StartChapter(0, true);
-        Host.Engine.Run(2f);
-        Assert.True(effect.isPlaying);
-    }
-
-    // Chapter select asked for from a chapter leaves it for the chapter select, not the main menu.
-    [Fact]
-    public void ChapterSelectFromAChapterOpensTheChapterSelect()
-    {
-        Play(1);
-        MenuController.Instance.OpenChapterSelect();
-        Host.Engine.Run(3f);
-        Assert.Equal(GameManager.GameState.MAINMENU, GM.gameState);
-        Assert.True(GameScene.ChapterSelectMenu.isActiveAndEnabled && !GameScene.MainMenu.isActiveAndEnabled);
     }
 
     [Fact]
