@@ -257,6 +257,22 @@ public class DialogsTests
         Assert.Equal(GS.GAME, State);
     }
 
+    // The new skill screen stays after its wait until the player presses.
+    [Fact]
+    public void NewSkillScreenWaitsForAPress()
+    {
+        StartTests.Build();
+        Levels.Chapter(0);
+        StartChapter();
+        UIHandler.Instance.NewSkill(PlayerSkills.Skill.DASH);
+        GameObject screen = UIHandler.Instance.GetComponentInChildren<NewSkillUI>(true).gameObject;
+        Play(2f);
+        Assert.True(screen.activeSelf);
+        Press("Jump");
+        Play(0.1f);
+        Assert.False(screen.activeSelf);
+    }
+
     [Fact]
     public void SmokeZoneColoursTheSmokeAndThePlayersGhost()
     {

@@ -197,6 +197,21 @@ public class MenusTests
         Assert.Equal(1, Save.darkChapterDatas[1].levelDatas.Single().deaths);
     }
 
+    // In the dark world, the chapter start button continues the dark chapter's save.
+    [Fact]
+    public void DarkWorldChapterStartButtonContinuesTheDarkChapterSave()
+    {
+        StartTests.Build();
+        Host.Engine.Run(1f);
+        var popup = GameScene.ChapterStartMenu.GetComponent<StartChapterButton>();
+        bool continued = false;
+        popup.StartOrContinue.AddListener(() => continued = true);
+        GM.SetGameMode(GameManager.GameMode.DARKWORLD);
+        Save.darkChapterDatas[0].hasContinue = true;
+        popup.CheckButtonPress();
+        Assert.True(continued);
+    }
+
     [Fact]
     public void TheMainMenuDarkWorldButtonSwitchesModeAndRoomOnlyOnceUnlocked()
     {
