@@ -252,7 +252,7 @@ public class CollectablesTests
         Assert.True(Levels.RunUntil(() => Player.Instance.CanResetJump(), 2f));
         Run(1f);
         Assert.False(Player.Instance.CanResetJump());
-        Assert.Equal(30f, boost.CurrentFuel);
+        Assert.Equal(20f, boost.CurrentFuel); // the full tank stays at its maximum
         Assert.False(fuel.transform.Find("Fuel").gameObject.activeSelf);
         GameManager.Instance.ShowRoomObjects();
         Assert.True(fuel.transform.Find("Fuel").gameObject.activeSelf);

@@ -138,6 +138,10 @@ public class LevelObjects1Tests
         Assert.True(v.x > 10f && v.y > 10f);
         var collider = burst.GetComponent<Collider2D>();
         Assert.False(collider.enabled);
+        burst.transform.parent.Find("SaveSpawn").position = burst.transform.position; // respawned into it, no input: straight up
+        Host.Pad.Hold("Suicide", 1f, 0.6f);
+        Assert.True(Levels.RunUntil(() => P.IsPlayerState(Player.PlayerState.JUMPPAD) && P.transform.position.x == 2f, 3f));
+        Assert.Equal(new Vector2(0f, 25f), P.GetVelocity());
         Host.Engine.Run(2f);
         Assert.True(collider.enabled);
     }
@@ -269,6 +273,13 @@ public class LevelObjects1Tests
         Assert.Equal(boost.CurrentFuel.ToString("0.0"), boost.transform.Find("fuelText").GetComponent<TMPro.TextMeshPro>().text);
         Assert.Equal(Player.PlayerState.ONWALLHANDLE, P.playerState);
         Assert.Equal(boost.transform.position.y - 1f, P.transform.position.y, 1);
+        Host.Pad.Hold("Suicide", 1f, 0.6f);
+        Assert.True(Levels.RunUntil(() => P.IsKilled, 2f));
+        Assert.True(Levels.RunUntil(() => !P.IsKilled && GameManager.Instance.IsGameState(GameManager.GameState.GAME), 3f));
+        Walk(0.5f);
+        Host.Engine.Run(0.5f);
+        Assert.Equal(2f, boost.transform.position.x, 3); // no input after the reset: up, not the way it was last steered
+        Assert.True(boost.transform.position.y > 2f);
     }
 
     [Fact]

@@ -285,6 +285,18 @@ public class LevelObjects2Tests
     }
 
     [Fact]
+    public void ParryObjectAtARoomsEdgeGivesTimeBackAsTheRoomChanges()
+    {
+        Player p = Play(room => { NewParry(room, 20.5f, 0f); Box(Obj(room, "Next floor", 40f, -1f), 40f, 1f, false); });
+        GameScene.ChapterRooms[0].Rooms.Add(new Room { ID = "1", Dimensions = new Rect(40f, 0f, 40f, 20f) });
+        Walk(1f, 3.48f);
+        Dash(1f, 0.5f); // through it and over the edge: the room changes during its short stop
+        Assert.Equal(1, GameScene.ChapterRooms[0].CurrentRoomIndex);
+        Assert.Equal(Player.PlayerState.JUMPPAD, p.playerState);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
     public void ParryObjectUnderTheFeetGivesAJumpButNotAWalkIn()
     {
         ParryObject low = null, high = null;
@@ -405,14 +417,20 @@ public class LevelObjects2Tests
     public void SpinningObjectTurnsWhileItsRoomIsShown()
     {
         SpinningObject spin = null;
+        int[] count = new int[2];
         Play(room =>
         {
             spin = Obj(room, "Spinner", 3f, 2f, typeof(SkeletonAnimation), typeof(SpinningObject), typeof(SpinningObjectUnityEvent)).GetComponent<SpinningObject>();
             spin.speed = 90f;
+            var events = spin.GetComponent<SpinningObjectUnityEvent>();
+            events.objectStopped = Counter(count, 0);
+            events.objectContinueMovement = Counter(count, 1);
         });
         float z = spin.transform.eulerAngles.z;
         Host.Engine.Run(0.5f);
         Assert.Equal((z + 45f) % 360f, spin.transform.eulerAngles.z, 1);
+        Host.Engine.Run(1f);
+        Assert.Equal(new[] { 0, 1 }, count); // moving once past its wait
     }
 
     // A room "1" inside the level: its objects are hidden while the player is in room "0".
@@ -493,6 +511,15 @@ public class LevelObjects2Tests
         Walk(1f, 1f);
         Assert.False(zone.IsActive());
         Assert.Equal(0f, zone.Value);
+    }
+
+    [Fact]
+    public void DynamicTriggerZoneIsFullForAPlayerAppearingPastItsBlend()
+    {
+        DynamicTriggerZone zone = null;
+        Play(room => zone = Box(Obj(room, "Zone", 0f, 0f), 10f, 2f).gameObject.AddComponent<DynamicTriggerZone>());
+        Assert.True(zone.IsActive());
+        Assert.Equal(1f, zone.Value);
     }
 
     [Fact]

@@ -43,6 +43,7 @@ public class SpinningObject : MonoBehaviour, IActiveObject
     {
         if(isMoving)
         {
+            tempTime += Time.deltaTime;
             transform.Rotate(0, 0, speed * Time.deltaTime);
             if(transform.eulerAngles.z > 360)
             {

@@ -25,6 +25,7 @@ public class SpriteShowAndFade : MonoBehaviour
         spriteRenderer.enabled = true;
         newColor.a = alpha;
         spriteRenderer.color = newColor;
+        StopAllCoroutines();
         StartCoroutine(FadeSprite());
     }
 

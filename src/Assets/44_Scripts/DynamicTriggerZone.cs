@@ -27,6 +27,10 @@ public class DynamicTriggerZone : MonoBehaviour
 		{
 			Value = extent / blendDistance;
 		}
+		else
+		{
+			Value = 1;
+		}
 	}
 
 	private void OnTriggerStay2D(Collider2D collision)

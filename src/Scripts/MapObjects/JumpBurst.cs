@@ -355,6 +355,7 @@ public class JumpBurst : MonoBehaviour, IActiveObject
         active = false;
         loading = false;
         isRespawning = false;
+        jumpDirection = Vector2.zero;
 
         skeletonAnimation.AnimationState.SetAnimation(0, idleAnimation, true);
     }

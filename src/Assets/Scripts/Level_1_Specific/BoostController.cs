@@ -471,7 +471,7 @@ public class BoostController : MonoBehaviour, IActiveObject
 
     public void AddFuel(float amount)
     {
-        currentFuel += amount;
+        CurrentFuel += amount;
     }
 
     private void Init()
@@ -496,6 +496,7 @@ public class BoostController : MonoBehaviour, IActiveObject
         canGrab = true;
         moveDirection = startDir;
         targetDirection = startDir;
+        lastMoveDirection = startDir;
         jetPackIK.localPosition = moveDirection;
         fuelText.gameObject.SetActive(false);
         fuelText.color = Color.green;

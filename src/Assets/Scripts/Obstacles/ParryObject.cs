@@ -61,7 +61,7 @@ public class ParryObject : MonoBehaviour, IActiveObject
         skeletonAnimation.AnimationState.SetAnimation(0, actionAnimation, false);
         skeletonAnimation.AnimationState.AddAnimation(0, idleNotActiveAnimation, true, 0f);
         parryAudioEmitter.Play();
-        StartCoroutine(StopTimeForSeconds(stopTime));
+        Player.Instance.StartCoroutine(StopTimeForSeconds(stopTime));
         if (respawnTime >= 0f)
         {
             StartCoroutine(WaitAndRespawn(respawnTime));

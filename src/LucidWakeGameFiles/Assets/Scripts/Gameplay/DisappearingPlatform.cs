@@ -47,7 +47,6 @@ public class DisappearingPlatform : MonoBehaviour, IActiveObject
                     isActive = false;
                     tempTime = 0;
                     Disappear();
-                    AudioUtils.Play(disappearSound, transform.position);
                 }
             }
             else if (tempTime >= WaitTime)

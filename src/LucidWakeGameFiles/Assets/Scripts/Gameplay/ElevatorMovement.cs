@@ -234,6 +234,14 @@ public class ElevatorMovement : MonoBehaviour, IActiveObject
             canGrab = false;
         }
         isMoving = false;
+        if (chainMoveDownAudioEmitterLoop != null)
+        {
+            chainMoveDownAudioEmitterLoop.Stop();
+        }
+        if (wheelMoveDownAudioEmitterLoop != null)
+        {
+            wheelMoveDownAudioEmitterLoop.Stop();
+        }
         if(activateSoundEmitterOneShot != null)
         {
             activateSoundEmitterOneShot.Play();
@@ -325,6 +333,13 @@ public class ElevatorMovement : MonoBehaviour, IActiveObject
         {
             StopAllCoroutines();
             isMoving = false;
+            foreach (StudioEventEmitter loop in new[] { chainMoveUpAudioEmitterLoop, chainMoveDownAudioEmitterLoop, wheelMoveUpAudioEmitterLoop, wheelMoveDownAudioEmitterLoop })
+            {
+                if (loop != null)
+                {
+                    loop.Stop();
+                }
+            }
             skeletonAnimation.enabled = false;
             if (vipuAnimation != null)
             {

@@ -158,4 +158,9 @@ public class DashPipe : MonoBehaviour, IActiveObject
     { }
 
     #endregion Gameplay interface
+
+    private void OnDestroy()
+    {
+        snapshot.release();
+    }
 }
