@@ -48,6 +48,8 @@ public class UpdateStatsOnMenu : MonoBehaviour
         } else
         {
             chapterTimeText.text = "-";
+            deathCountText.text = "-";
+            collectablesText.text = "-";
         }
     }
 }

@@ -112,6 +112,15 @@ public class ChapterendTests
         Host.Pad.Press("UISubmit");
         Host.Engine.Run(0.5f);
         Assert.Equal(("4", "50 %"), (Shown(GameScene.StatsMenu, "Chapter Stats 1/Deaths"), Shown(GameScene.StatsMenu, "Chapter Stats 1/Coins")));
+
+        // Opened again on a save slot that has not finished it.
+        Host.Pad.Press("UICancel");
+        Host.Engine.Run(0.5f);
+        PlayerDataHandler.Instance.SwitchSaveSlot(1);
+        for (int i = 0; i < 3; i++) Move("UIVertical", -1f);
+        Host.Pad.Press("UISubmit");
+        Host.Engine.Run(0.5f);
+        Assert.Equal(("-", "-"), (Shown(GameScene.StatsMenu, "Chapter Stats 1/Deaths"), Shown(GameScene.StatsMenu, "Chapter Stats 1/Coins")));
     }
 
     // A finished chapter's time goes up to Steam; from the menu, the chapter select's UIAction2 opens its board.
