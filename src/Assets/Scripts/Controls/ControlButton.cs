@@ -62,7 +62,6 @@ public class ControlButton : MonoBehaviour
         }
 
         controlsSettings = GetComponentInParent<ControlsSettings>();
-        text = GetComponentInChildren<TextMeshProUGUI>();
 
         SetButton();
     }

@@ -333,12 +333,21 @@ public class ElevatorMovement : MonoBehaviour, IActiveObject
         {
             StopAllCoroutines();
             isMoving = false;
-            foreach (StudioEventEmitter loop in new[] { chainMoveUpAudioEmitterLoop, chainMoveDownAudioEmitterLoop, wheelMoveUpAudioEmitterLoop, wheelMoveDownAudioEmitterLoop })
+            if (chainMoveUpAudioEmitterLoop != null)
             {
-                if (loop != null)
-                {
-                    loop.Stop();
-                }
+                chainMoveUpAudioEmitterLoop.Stop();
+            }
+            if (chainMoveDownAudioEmitterLoop != null)
+            {
+                chainMoveDownAudioEmitterLoop.Stop();
+            }
+            if (wheelMoveUpAudioEmitterLoop != null)
+            {
+                wheelMoveUpAudioEmitterLoop.Stop();
+            }
+            if (wheelMoveDownAudioEmitterLoop != null)
+            {
+                wheelMoveDownAudioEmitterLoop.Stop();
             }
             skeletonAnimation.enabled = false;
             if (vipuAnimation != null)
