@@ -1,4 +1,4 @@
-// The chapter end of the persistent scene (issue 13): the chapter stats screen opened by MenuController.OpenChapterEnd, the
+// The chapter end of the persistent scene: the chapter stats screen opened by MenuController.OpenChapterEnd, the
 // stats menu opened from the main menu, and the leaderboards menu opened from the chapter select.
 using System.Linq;
 using I2.Loc;

@@ -1,4 +1,4 @@
-// The collectables' parts of the persistent scene (issue 11): the player's dash also hits the Collectable layer (socks are
+// The collectables' parts of the persistent scene: the player's dash also hits the Collectable layer (socks are
 // collected by dashing into them) and the tutorial handler holds one tutorial per skill.
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Dialogs, cinematics and tutorials of the persistent scene (issue 16): the normal and demo tutorial panels TutorialHandler
+// Dialogs, cinematics and tutorials of the persistent scene: the normal and demo tutorial panels TutorialHandler
 // opens (each placing its button pictures by language; the skill ones are Collectables'), and a camera that keeps the main
 // camera's size.
 using System.Linq;

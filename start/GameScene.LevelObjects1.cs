@@ -1,4 +1,4 @@
-// Issue 12 (part 1): what the persistent scene holds for the level objects that move or launch the player.
+// What the persistent scene holds for the level objects that move or launch the player.
 using System.Linq;
 
 public static partial class GameScene

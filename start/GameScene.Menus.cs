@@ -1,4 +1,4 @@
-// The in-game menu, the dark world's chapter select and the event map of the persistent scene (issue 15).
+// The in-game menu, the dark world's chapter select and the event map of the persistent scene.
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,4 +1,4 @@
-// The player's movement (issue 9): the stomp's load curve, which PlayerStomp evaluates while the stomp loads (from hovering
+// The player's movement: the stomp's load curve, which PlayerStomp evaluates while the stomp loads (from hovering
 // to the stomp's full speed).
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Save slots, the player's name input, the chapter start popup (Start or Continue) and the main menu's small parts (issue 8).
+// Save slots, the player's name input, the chapter start popup (Start or Continue) and the main menu's small parts.
 using System.Linq;
 using FMODUnity;
 using I2.Loc;

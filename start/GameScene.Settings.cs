@@ -1,4 +1,4 @@
-// The settings menu of the persistent scene (issue 14): audio, game options, display, controls, language and skins, opened
+// The settings menu of the persistent scene: audio, game options, display, controls, language and skins, opened
 // from the main menu; the debug tools beside the managers.
 using System;
 using TMPro;

@@ -1,4 +1,4 @@
-// The intro, prologue and ending parts of the persistent scene (issue 17): the ending canvas's bubbles, "The End" text and its
+// The intro, prologue and ending parts of the persistent scene: the ending canvas's bubbles, "The End" text and its
 // stats screen (EndingStats, one row per chapter), which a submit on it leaves for the main menu; the prologue's chapter slot
 // (index 7, after the 7 chapters) in each per-chapter list of the scene (its scene "Chapter8"), started by the main menu's
 // Prologue button (GameManager.StartPrologue); its stats are shown in the stats menu.

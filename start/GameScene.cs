@@ -222,7 +222,7 @@ public static partial class GameScene
 
         BuildPlayer(r);
 
-        // Parts joined by the job issues
+        // The other parts of the scene.
         AddDialogs();
         AddMovement();
         AddLevelObjects1();

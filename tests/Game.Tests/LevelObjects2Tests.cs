@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
 
-// Issue 12, second share: level objects met in a small chapter level, started from the persistent scene and driven by the pad.
+// Level objects met in a small chapter level, started from the persistent scene and driven by the pad.
 [Collection("Host")]
 public class LevelObjects2Tests
 {

@@ -6,7 +6,7 @@ using Skill = PlayerSkills.Skill;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// The player's movement and abilities (issue 9), driven by the pad on a small chapter level in the running scene.
+// The player's movement and abilities, driven by the pad on a small chapter level in the running scene.
 [Collection("Host")]
 public class MovementTests
 {
