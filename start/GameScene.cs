@@ -225,7 +225,7 @@ public static partial class GameScene
         // The other parts of the scene.
         AddDialogs();
         AddMovement();
-        AddLevelObjects1();
+        AddLevelObjects();
         AddCollectables();
         AddSavegame();
         AddChapterend();

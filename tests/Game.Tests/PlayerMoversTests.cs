@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Host")]
-public class LevelObjects1Tests
+public class PlayerMoversTests
 {
     static Player P => GameScene.Player;
 

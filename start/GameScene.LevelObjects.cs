@@ -4,7 +4,7 @@ using System.Linq;
 public static partial class GameScene
 {
     // A handle puts the player in ONWALLHANDLE: the wall slide holds the player there and jumps off, the dash starts from it.
-    static void AddLevelObjects1()
+    static void AddLevelObjects()
     {
         foreach (PlayerAbility a in new PlayerAbility[] { Player.GetComponent<PlayerWallslide>(), Player.GetComponent<PlayerDash>() })
             a.CanInterrupt = a.CanInterrupt.Append(global::Player.PlayerState.ONWALLHANDLE).ToArray();

@@ -9,7 +9,7 @@ using Xunit;
 
 // Level objects met in a small chapter level, started from the persistent scene and driven by the pad.
 [Collection("Host")]
-public class LevelObjects2Tests
+public class LevelObjectsTests
 {
     // The persistent scene, a chapter whose room holds what addToRoom puts there, started and in GAME; skills as a save would hold.
     static Player Play(Action<Transform> addToRoom, bool skills = true)
