@@ -222,10 +222,10 @@ public static partial class GameScene
 
         BuildPlayer(r);
 
-        // Parts joined by the job issues
+        // The other parts of the scene.
         AddDialogs();
         AddMovement();
-        AddLevelObjects1();
+        AddLevelObjects();
         AddCollectables();
         AddSavegame();
         AddChapterend();
