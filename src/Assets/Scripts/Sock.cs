@@ -63,7 +63,7 @@ public class Sock : MonoBehaviour, ICollectable, IActiveObject
     {
         if (!collected)
         {
-            GameManager.Instance.FindCollebtable(this);
+            GameManager.Instance.FindCollectable(this);
             lastSkin = playerChangeSkin.GetCurrentSkinIndex();
             playerChangeSkin.SetSkin(sockIndex);
             skeletonAnimation.state.SetAnimation(0, collectedAnimation, false);

@@ -98,7 +98,7 @@ public class CoinPickup : MonoBehaviour, ICollectable, IActiveObject
             SetAnimationPositionZ(-8);
             PlayAudio();
             PlayParticle();
-            GameManager.Instance.FindCollebtable(this);
+            GameManager.Instance.FindCollectable(this);
             PlayerStatsHandler.Instance.AddCoin();
         }
     }

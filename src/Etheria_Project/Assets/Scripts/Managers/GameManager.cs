@@ -781,7 +781,7 @@ public class GameManager : MonoBehaviour
 		ResetReservedCollectables();
 	}
 
-	public void FindCollebtable(ICollectable collectable)
+	public void FindCollectable(ICollectable collectable)
     {
 		reservedCoins.Add(collectable);
 	}
