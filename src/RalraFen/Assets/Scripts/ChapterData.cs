@@ -76,7 +76,7 @@ public class ChapterData
 
     public void AddLevelDeath(int levelIndex)
     {
-        bool addNewLevelData = false;
+        bool levelDataFound = false;
 
         if (levelDatas != null)
         {
@@ -85,7 +85,7 @@ public class ChapterData
                 if (levelDatas[i].levelIndex == levelIndex)
                 {
                     levelDatas[i].deaths += 1;
-                    addNewLevelData = true;
+                    levelDataFound = true;
                 }
             }
         }
@@ -94,7 +94,7 @@ public class ChapterData
             levelDatas = new List<LevelData>();
         }
 
-        if (!addNewLevelData)
+        if (!levelDataFound)
         {
             LevelData newLevelData = new LevelData();
             newLevelData.levelIndex = levelIndex;
@@ -106,7 +106,7 @@ public class ChapterData
 
     public void AddLevelData(int levelIndex, float time)
     {
-        bool addNewLevelData = false;
+        bool levelDataFound = false;
 
         if (levelDatas != null)
         {
@@ -115,7 +115,7 @@ public class ChapterData
                 if (levelDatas[i].levelIndex == levelIndex)
                 {
                     levelDatas[i].time = time;
-                    addNewLevelData = true;
+                    levelDataFound = true;
                 }
             }
         }
@@ -124,7 +124,7 @@ public class ChapterData
             levelDatas = new List<LevelData>();
         }
 
-        if (!addNewLevelData)
+        if (!levelDataFound)
         {
             LevelData newLevelData = new LevelData();
             newLevelData.levelIndex = levelIndex;
