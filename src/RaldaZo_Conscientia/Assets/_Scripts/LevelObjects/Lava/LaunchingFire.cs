@@ -113,7 +113,7 @@ public class LaunchingFire : MonoBehaviour, IActiveObject
         this.StartCoroutine(WaitToIdle(waitTime));
     }
 
-    private IEnumerator StartSpike()
+    private IEnumerator StartFire()
     {
         yield return new WaitForSeconds(delayTime);
         ActivateTrigger();
@@ -223,7 +223,7 @@ public class LaunchingFire : MonoBehaviour, IActiveObject
             Init();
             if (!useTrigger)
             {
-                this.StartCoroutine(StartSpike());
+                this.StartCoroutine(StartFire());
             }
         }
     }
