@@ -79,7 +79,7 @@ public class Laser : MonoBehaviour, IActiveObject
             {
             };
 
-            skeletonAnimation.AnimationState.End += delegate (TrackEntry a)
+            skeletonAnimation.AnimationState.End += delegate (TrackEntry trackEntry)
             {
             };
         }
