@@ -18,9 +18,7 @@ public class Serializer
                 {
                     var formatter = new BinaryFormatter();
                     formatter.Binder = new SaveFileBinder(typeof(T));
-                    var data = formatter.Deserialize(file) as T;
-
-                    return data;
+                    return formatter.Deserialize(file) as T;
                 }
             }
             catch (System.Exception ex)
