@@ -117,7 +117,7 @@ public class PlayerGlide : PlayerAbility, IPlayerAction {
     /// <summary>
     /// Launches the player upwards, tilted towards the horizontal direction the player is pressing, and starts to glide.
     /// </summary>
-    private void StartGlidingA() {
+    private void LaunchIntoGlide() {
         isGliding = true;
         speedRunTimer = 0;
         player.ActionIsActive = true;
@@ -144,7 +144,7 @@ public class PlayerGlide : PlayerAbility, IPlayerAction {
         player.CanControlMovement(false);
         yield return new WaitForSecondsRealtime(0.2f);
         player.CanControlMovement(true);
-        StartGlidingA();
+        LaunchIntoGlide();
         Time.timeScale = 1;
     }
 
