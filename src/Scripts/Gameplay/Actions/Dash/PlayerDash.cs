@@ -1166,11 +1166,10 @@ public class PlayerDash : PlayerAbility, IPlayerAction
     {
         #region Flat Collider
         Vector3 currentPosition = transform.position + (Vector3)playerCollider.offset;
-        float tempDistanceCovered = Vector2.Distance(currentPosition, previousPosition);
-        Vector3 velocity = (currentPosition - previousPosition) / tempDistanceCovered;
+        float distanceCovered = Vector2.Distance(currentPosition, previousPosition);
+        Vector3 direction = (currentPosition - previousPosition) / distanceCovered;
 
-        LayerMask mask = dashCollisionMask;
-        RaycastHit2D hit = Physics2D.Raycast(previousPosition, velocity, tempDistanceCovered, mask);
+        RaycastHit2D hit = Physics2D.Raycast(previousPosition, direction, distanceCovered, dashCollisionMask);
         if (hit.collider != null)
         {
             if (hit.collider.gameObject.layer == LayerMask.NameToLayer("Platform") && !hit.collider.CompareTag("Destroyable"))
