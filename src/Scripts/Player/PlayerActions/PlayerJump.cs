@@ -28,7 +28,7 @@ public class PlayerJump : PlayerAbility, IPlayerAction {
     private bool hasJumped; // used to activate double jump
     private bool canParry; // used to allow jump when parry is possible
     private ParryObject parryObject; // which parry object can be used to parry
-    private float canJumpTimer; // remaining time of the jump input buffer
+    private float jumpInputBufferTimer; // remaining time of the jump input buffer
     private PlayerDash playerDash;
 
     public override void Start() {
@@ -53,8 +53,8 @@ public class PlayerJump : PlayerAbility, IPlayerAction {
     /// When player presses jump, the fact is stored in a small buffer for some time.
     /// </summary>
     private void GetJumpInput() {
-        if (canJumpTimer > 0) {
-            canJumpTimer -= Time.deltaTime;
+        if (jumpInputBufferTimer > 0) {
+            jumpInputBufferTimer -= Time.deltaTime;
             jumpButtonDown = true;
         }
         else {
@@ -187,12 +187,12 @@ public class PlayerJump : PlayerAbility, IPlayerAction {
     }
 
     private void StartJumpInputBuffer() {
-        canJumpTimer = jumpInputBuffer;
+        jumpInputBufferTimer = jumpInputBuffer;
     }
 
     public void StopJumpInputBuffer() {
         jumpButtonDown = false;
-        canJumpTimer = 0;
+        jumpInputBufferTimer = 0;
     }
 
     public bool IsJumpButtonDown() {
