@@ -21,12 +21,12 @@ public class JumpPad : MonoBehaviour, IActiveObject {
 
     private bool playerOnPlatform;
     private SkeletonAnimation skeletonAnimation;
-    private ParticleSystem ps;
+    private ParticleSystem particleSystem;
     private string levelIndex;
 
     private void Start() {
         skeletonAnimation = GetComponentInChildren<SkeletonAnimation>();
-        ps = GetComponentInChildren<ParticleSystem>();
+        particleSystem = GetComponentInChildren<ParticleSystem>();
         levelIndex = GetComponentInParent<Checkpoint>().GetRoomID();
         GameManager.Instance.activeObjects.Add(this);
     }
@@ -99,8 +99,8 @@ public class JumpPad : MonoBehaviour, IActiveObject {
     }
 
     private void PlayParticles() {
-        if (ps != null) {
-            ps.Play();
+        if (particleSystem != null) {
+            particleSystem.Play();
         }
     }
 
