@@ -88,10 +88,10 @@ public class TextInputButton : MonoBehaviour, ISelectHandler, IDeselectHandler
      */
     private void ListenUserInput()
     {
-        string str = Input.inputString;
-        for (int i = 0; i < str.Length; i++)
+        string typed = Input.inputString;
+        for (int i = 0; i < typed.Length; i++)
         {
-            char c = str[i];
+            char c = typed[i];
             switch (c)
             {
                 case (char)8: // Backspace

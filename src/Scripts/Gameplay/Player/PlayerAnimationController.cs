@@ -122,10 +122,10 @@ public class PlayerAnimationController : MonoBehaviour
             if (transition != null)
             {
                 float animTime = skeletonAnimation.state.GetCurrent(0).TrackTime;
-                TrackEntry te = skeletonAnimation.AnimationState.SetAnimation(0, transition, false);
+                TrackEntry trackEntry = skeletonAnimation.AnimationState.SetAnimation(0, transition, false);
               
                 if(transitions.StartOnFrame(transition))
-                    te.TrackTime = animTime;
+                    trackEntry.TrackTime = animTime;
 
                 skeletonAnimation.AnimationState.AddAnimation(0, targetAnimation, currentAnimation.loop, 0f);
             }

@@ -56,7 +56,7 @@ public class PlayerAnimationEventHandler : MonoBehaviour
 
             };
 
-            skeletonAnimations[i].AnimationState.End += delegate (TrackEntry a)
+            skeletonAnimations[i].AnimationState.End += delegate (TrackEntry trackEntry)
             {
 
             };

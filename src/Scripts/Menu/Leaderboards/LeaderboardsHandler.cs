@@ -134,7 +134,7 @@ public class LeaderboardsHandler : MonoBehaviour
         if (leaderboard.HasValue)
         {
             //GlobalLeaderboard
-            var globalsScores = await leaderboard.Value.GetScoresAsync(10);
+            var globalScores = await leaderboard.Value.GetScoresAsync(10);
 
             //Player Rank
             var playerScores = await leaderboard.Value.GetScoresAroundUserAsync(0, 0);
@@ -156,7 +156,7 @@ public class LeaderboardsHandler : MonoBehaviour
 
             //Convert to Score Object
             List<DatabaseHandler.Score> scores = new List<DatabaseHandler.Score>();
-            foreach (var steamEntry in globalsScores)
+            foreach (var steamEntry in globalScores)
             {
                 DatabaseHandler.Score score = new DatabaseHandler.Score();
                 score.name = steamEntry.User.Name;
