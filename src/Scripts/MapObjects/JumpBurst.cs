@@ -195,12 +195,12 @@ public class JumpBurst : MonoBehaviour, IActiveObject
 
     private Vector2 SetJumpDirection()
     {
-        Vector2 vectorTo = new Vector2(Player.Instance.playerInput.GetAxisRaw("Move Horizontal"), Player.Instance.playerInput.GetAxisRaw("Move Vertical")).normalized;
-        float angle = Vector2.SignedAngle(vectorTo, Vector2.up);
+        Vector2 input = new Vector2(Player.Instance.playerInput.GetAxisRaw("Move Horizontal"), Player.Instance.playerInput.GetAxisRaw("Move Vertical")).normalized;
+        float angle = Vector2.SignedAngle(input, Vector2.up);
 
         if (burstPosition == BurstPosition.BOTTOM)
         {
-            if (vectorTo == Vector2.zero)
+            if (input == Vector2.zero)
             {
                 if (jumpDirection == Vector2.zero)
                 {
@@ -215,7 +215,7 @@ public class JumpBurst : MonoBehaviour, IActiveObject
             }
             else
             {
-                if (vectorTo.x >= 0.4f)
+                if (input.x >= 0.4f)
                 {
                     aimAnimation = aimUpAnimation;
                     launchAnimation = launchUpAnimation;
@@ -224,7 +224,7 @@ public class JumpBurst : MonoBehaviour, IActiveObject
 
                     return new Vector2(1f, 1f).normalized;
                 }
-                else if (vectorTo.x <= -0.4f)
+                else if (input.x <= -0.4f)
                 {
                     aimAnimation = aimDownAnimation;
                     launchAnimation = launchDownAnimation;
@@ -249,7 +249,7 @@ public class JumpBurst : MonoBehaviour, IActiveObject
             Player.Instance.SetFaceDir(1);
             Player.Instance.UseForcedFaceDir(true);
 
-            if (vectorTo == Vector2.zero)
+            if (input == Vector2.zero)
             {
                 if (jumpDirection == Vector2.zero)
                 {
@@ -264,7 +264,7 @@ public class JumpBurst : MonoBehaviour, IActiveObject
             }
             else
             {
-                if (vectorTo.y >= 0.4f)
+                if (input.y >= 0.4f)
                 {
                     aimAnimation = aimUpAnimation;
                     launchAnimation = launchUpAnimation;
@@ -273,7 +273,7 @@ public class JumpBurst : MonoBehaviour, IActiveObject
 
                     return new Vector2(-1f, 1f).normalized;
                 }
-                else if (vectorTo.y <= -0.4f)
+                else if (input.y <= -0.4f)
                 {
                     aimAnimation = aimDownAnimation;
                     launchAnimation = launchDownAnimation;
@@ -298,7 +298,7 @@ public class JumpBurst : MonoBehaviour, IActiveObject
             Player.Instance.SetFaceDir(-1);
             Player.Instance.UseForcedFaceDir(true);
 
-            if (vectorTo.y == 0 && vectorTo.x == 0)
+            if (input.y == 0 && input.x == 0)
             {
                 if (jumpDirection == Vector2.zero)
                 {
@@ -313,7 +313,7 @@ public class JumpBurst : MonoBehaviour, IActiveObject
             }
             else
             {
-                if (vectorTo.y >= 0.4f)
+                if (input.y >= 0.4f)
                 {
                     aimAnimation = aimDownAnimation;
                     launchAnimation = launchDownAnimation;
@@ -322,7 +322,7 @@ public class JumpBurst : MonoBehaviour, IActiveObject
 
                     return new Vector2(1f, 1f).normalized;
                 }
-                else if (vectorTo.y <= -0.4f)
+                else if (input.y <= -0.4f)
                 {
                     aimAnimation = aimUpAnimation;
                     launchAnimation = launchUpAnimation;
