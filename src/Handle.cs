@@ -102,21 +102,21 @@ public class Handle : MonoBehaviour, IActiveObject {
     private void ShowDashDirectionIndicator() {
         if (dashArrow != null) {
             dashArrow.SetActive(true);
-            if (GetPlayerInput() == Vector2.right) {
+            if (GetDashDirection() == Vector2.right) {
                 dashArrow.transform.eulerAngles = new Vector3(0, 0, -90);
-            } else if (GetPlayerInput() == Vector2.left) {
+            } else if (GetDashDirection() == Vector2.left) {
                 dashArrow.transform.eulerAngles = new Vector3(0, 0, 90);
-            } else if (GetPlayerInput() == Vector2.up) {
+            } else if (GetDashDirection() == Vector2.up) {
                 dashArrow.transform.eulerAngles = new Vector3(0, 0, 0);
-            } else if (GetPlayerInput() == new Vector2(-1, 1).normalized) {
+            } else if (GetDashDirection() == new Vector2(-1, 1).normalized) {
                 dashArrow.transform.eulerAngles = new Vector3(0, 0, 45);
-            } else if (GetPlayerInput() == new Vector2(1, 1).normalized) {
+            } else if (GetDashDirection() == new Vector2(1, 1).normalized) {
                 dashArrow.transform.eulerAngles = new Vector3(0, 0, -45);
             }
         }
     }
 
-    private Vector2 GetPlayerInput() {
+    private Vector2 GetDashDirection() {
         /* Calculate player directional input */
         Vector2 input = new Vector2(Player.Instance.playerInput.GetAxisRaw("Move Horizontal"), Player.Instance.playerInput.GetAxisRaw("Move Vertical"));
 
