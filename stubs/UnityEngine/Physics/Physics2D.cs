@@ -99,7 +99,7 @@ namespace UnityEngine
             var old = pairs;
             pairs = now;
             foreach (Pair p in now) Notify(p, old.TryGetValue(p, out Pair was) && was.trigger == p.trigger ? "Stay2D" : "Enter2D");
-            foreach (Pair p in old) if (!now.TryGetValue(p, out Pair is_) || is_.trigger != p.trigger) Notify(p, "Exit2D");
+            foreach (Pair p in old) if (!now.TryGetValue(p, out Pair still) || still.trigger != p.trigger) Notify(p, "Exit2D");
         }
 
         static Rigidbody2D Body(Collider2D c)
