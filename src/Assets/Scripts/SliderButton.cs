@@ -50,7 +50,7 @@ public class SliderButton : MonoBehaviour
                         if(sliderValue < maxSliderValue)
                         {
                             sliderValue += 1;
-                            UpdateValue.Invoke((float)sliderValue / (float)maxSliderValue);
+                            UpdateValue.Invoke(sliderValue / maxSliderValue);
                             
                             MenuController.Instance.PlayMenuSound(1);
                         }
@@ -62,8 +62,7 @@ public class SliderButton : MonoBehaviour
                         if(sliderValue > 0.1f)
                         {
                             sliderValue -= 1;
-                            float value = (float)sliderValue / (float)maxSliderValue;
-                            UpdateValue.Invoke(value);
+                            UpdateValue.Invoke(sliderValue / maxSliderValue);
                             MenuController.Instance.PlayMenuSound(2);
                         }
                         keyDown = true;
