@@ -75,9 +75,9 @@ public class Crusher : MonoBehaviour, IActiveObject
 
         foreach (BoxCollider2D collider in horizontalColliders)
         {
-            float newSizeY = boxCollider.size.x;
-            newSizeY -= 0.05f;
-            collider.size = new Vector2(newSizeY, collider.size.y);
+            float newSizeX = boxCollider.size.x;
+            newSizeX -= 0.05f;
+            collider.size = new Vector2(newSizeX, collider.size.y);
 
         }
 
