@@ -258,7 +258,7 @@ public class ControlsSettings : MonoBehaviour
         {
             // The conflicting mapping is from an unprotected action in a user-assignable conflict category
 
-            bool so = true;
+            bool replaceConflict = true;
 
             if (selectedControllerType == ControllerType.Joystick)
             {
@@ -271,7 +271,7 @@ public class ControlsSettings : MonoBehaviour
                         conflict.elementMap.actionDescriptiveName == "Move Left" ||
                         conflict.elementMap.actionDescriptiveName == "Move Right")
                     {
-                        so = false;
+                        replaceConflict = false;
                         statusUIText.text = "Declined";
 
 
@@ -283,7 +283,7 @@ public class ControlsSettings : MonoBehaviour
                 }
             }
 
-            if (so)
+            if (replaceConflict)
                 conflictData.responseCallback(InputMapper.ConflictResponse.Replace);
             else
                 conflictData.responseCallback(InputMapper.ConflictResponse.Ignore);
