@@ -59,7 +59,7 @@ public class WasherAnimationSequence : MonoBehaviour
 
     private bool waitButtonPress;
     private int sequenceIndex = 0;
-    private int buttomSmashCount;
+    private int buttonSmashCount;
     private ProCamera2DCinematics cinematics;
     // Start is called before the first frame update
     void Start()
@@ -75,14 +75,14 @@ public class WasherAnimationSequence : MonoBehaviour
         {
             if (sequences[sequenceIndex].buttonSmash)
             {
-                buttomSmashCount++;
+                buttonSmashCount++;
                 buttonSmashAnimator.SetTrigger("Smash");
                 Vector3 endScale = buttonTransform.localScale * 1.1f;
                 buttonTransform.localScale = endScale;
-                smashBuildUpEvent.SetParameter("ButtonSmashParameter", buttomSmashCount);
-                buttonSmashEvent.SetParameter("ButtonSmashParameter", buttomSmashCount);
+                smashBuildUpEvent.SetParameter("ButtonSmashParameter", buttonSmashCount);
+                buttonSmashEvent.SetParameter("ButtonSmashParameter", buttonSmashCount);
                 buttonSmashEvent.Play();
-                if (buttomSmashCount >= 10)
+                if (buttonSmashCount >= 10)
                 {
                     smashBuildUpEvent.Stop();
                     sequenceIndex++;
@@ -197,7 +197,7 @@ public class WasherAnimationSequence : MonoBehaviour
     IEnumerator PlayNextDialog()
     {
         waitButtonPress = false;
-        buttomSmashCount = 0;
+        buttonSmashCount = 0;
         buttonSmashAnimator.gameObject.SetActive(false) ;
         kidSkeletonAnimation.AnimationState.SetAnimation(0, sequences[sequenceIndex].kidAnimationName, sequences[sequenceIndex].waitForButtonPress);
         SetKidMood();
