@@ -246,28 +246,28 @@ public class WasherAnimationSequence : MonoBehaviour
 
     void SetKidMood() 
     {
-        kidBubbleAnimation.AnimationState.SetAnimation(0, GetMoodAnimation((int)sequences[sequenceIndex].mood), true);
+        kidBubbleAnimation.AnimationState.SetAnimation(0, GetMoodAnimation(sequences[sequenceIndex].mood), true);
     }
 
-    string GetMoodAnimation(int moodIndex) 
+    string GetMoodAnimation(IntroDialogComponent.Mood mood) 
     {
-        switch (moodIndex)
+        switch (mood)
         {
-            case 0:
+            case IntroDialogComponent.Mood.CALM:
                 return "Kid_1_calm";
-            case 1:
+            case IntroDialogComponent.Mood.COOL:
                 return "Kid_2_cool";
-            case 2:
+            case IntroDialogComponent.Mood.FRUSTRATED:
                 return "Kid_3_frustrated";
-            case 3:
+            case IntroDialogComponent.Mood.HAPPY:
                 return "Kid_7_happy1";
-            case 4:
+            case IntroDialogComponent.Mood.HAPPY2:
                 return "Kid_8_happy2";
-            case 5:
+            case IntroDialogComponent.Mood.LAUGH:
                 return "Kid_9_laugh1";
-            case 6:
+            case IntroDialogComponent.Mood.LAUGH2:
                 return "Kid_10_laugh2";
-            case 7:
+            case IntroDialogComponent.Mood.LAUGH3:
                 return "Kid_11_laugh3";
             default:
                 return "Kid_1_calm";
