@@ -9,9 +9,9 @@ public class StopLaserAudioTrigger : MonoBehaviour
     {
         if(collision.CompareTag("Player"))
         {
-            foreach(LaserConstant l in lasers)
+            foreach(LaserConstant laser in lasers)
             {
-                l.StopAudio();
+                laser.StopAudio();
             }
         }
     }
