@@ -10,24 +10,24 @@ public class MoveGameobjectToUI : MonoBehaviour
 
     public void Move()
     {
-        Vector2 PosObject_ScreenSpace = RectTransformUtility.WorldToScreenPoint(Camera.main, transform.position);
+        Vector2 screenPosition = RectTransformUtility.WorldToScreenPoint(Camera.main, transform.position);
         objectToMove.gameObject.SetActive(true);
-        objectToMove.anchoredPosition = PosObject_ScreenSpace - canvasRectT.sizeDelta / 2f;
+        objectToMove.anchoredPosition = screenPosition - canvasRectT.sizeDelta / 2f;
 
         StartCoroutine(MoveToPosition());
     }
 
     IEnumerator MoveToPosition()
     {
-        float tempTime = 0;
-        float time = Vector3.Distance(objectToMove.anchoredPosition, targetUIObject.anchoredPosition) / (speed * 128f);
+        float elapsedTime = 0;
+        float duration = Vector3.Distance(objectToMove.anchoredPosition, targetUIObject.anchoredPosition) / (speed * 128f);
         Vector3 startPosition = objectToMove.anchoredPosition;
 
         // Move from start position to end position
-        while (time >= tempTime)
+        while (duration >= elapsedTime)
         {
-            objectToMove.anchoredPosition = Vector3.Lerp(startPosition, targetUIObject.anchoredPosition, tempTime / time);
-            tempTime += Time.deltaTime;
+            objectToMove.anchoredPosition = Vector3.Lerp(startPosition, targetUIObject.anchoredPosition, elapsedTime / duration);
+            elapsedTime += Time.deltaTime;
             yield return null;
         }
 
