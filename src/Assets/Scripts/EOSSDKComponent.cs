@@ -175,10 +175,10 @@ public class EOSSDKComponent : MonoBehaviour
         {
             Debug.Log("Connect Interface Login succeeded");
             
-            if (loginCallbackInfo.LocalUserId.ToString(out string localUserId) == Result.Success)
+            if (loginCallbackInfo.LocalUserId.ToString(out string productUserId) == Result.Success)
             {
-                Debug.Log("EOS User Product ID:" + localUserId);
-                localUserProductIdString = localUserId;
+                Debug.Log("EOS User Product ID:" + productUserId);
+                localUserProductIdString = productUserId;
                 localUserProductId = loginCallbackInfo.LocalUserId;
             }
             initialized = true;
@@ -222,8 +222,8 @@ public class EOSSDKComponent : MonoBehaviour
         AchievementsInterface achievementsInterface = s_PlatformInterface.GetAchievementsInterface();
         UnlockAchievementsOptions options = new UnlockAchievementsOptions();
 
-        string[] ach = { achievementId };
-        options.AchievementIds = ach;
+        string[] achievementIds = { achievementId };
+        options.AchievementIds = achievementIds;
         options.UserId = localUserProductId;
 
         Debug.Log("trigger achievement: "+ achievementId);
@@ -245,14 +245,14 @@ public class EOSSDKComponent : MonoBehaviour
             statName = "DarkChapter" + (GameManager.Instance.GetCurrentChapterIndex() + 1);
         }
 
-        IngestData time1 = new IngestData();
-        time1.StatName = statName;
-        time1.IngestAmount = (int)time;
-        IngestData[] times = { time1 };
-        ingestOptions.Stats = times;
+        IngestData timeStat = new IngestData();
+        timeStat.StatName = statName;
+        timeStat.IngestAmount = (int)time;
+        IngestData[] stats = { timeStat };
+        ingestOptions.Stats = stats;
         ingestOptions.LocalUserId = localUserProductId;
         ingestOptions.TargetUserId = localUserProductId;
-        Debug.Log("Adding new time to Leaderboard " + statName +" : " + time1.IngestAmount);
+        Debug.Log("Adding new time to Leaderboard " + statName +" : " + timeStat.IngestAmount);
         statsInterface.IngestStat(ingestOptions, null, IngestStatCompleted);
     }
 
